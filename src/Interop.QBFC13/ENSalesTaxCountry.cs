@@ -1,0 +1,14 @@
+namespace Interop.QBFC13
+{
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+    
+    [TypeIdentifier("0cb030a6-7b72-42ce-b92a-849b4a4a2cfb", "Interop.QBFC13.ENSalesTaxCountry")]
+    public enum ENSalesTaxCountry
+    {
+        stcAustralia = 0,
+        stcCanada = 1,
+        stcUK = 2,
+        stcUS = 3,
+    }
+}

@@ -1,0 +1,239 @@
+using Interop.QBFC13;
+using System;
+using System.Collections.Generic;
+using System.Data;
+
+
+namespace QuickBooksDesktop
+{
+    internal partial class QB
+    {
+        public static QBSessionManager sessionManager = null;
+        public static string ITEM_SALESTAX_FOR_0_TAXRATE = "Tax Calculated on Invoice";
+        public static string ITEM_PB = "Contract Billing";
+        public static string ITEM_MCMN = "MCMN";
+        public static string ITEM_SB_LABOR = "Labor";
+        public static string ITEM_SB_TRAVEL = "Travel";
+        public static string ITEM_SI_TEXT = "Text Invoice Item";
+        public static string ITEM_OC = "Other Charge";
+        public static string ITEM_DISC_INV = "Discount for Invoice";
+        public static string ITEM_SUBTOTAL = "Subtotal";
+        public static string ITEM_AP_VENDOR = "Accounts Payable Vendor";
+        public static string ITEM_OC_PO = "Other Charge for PO";
+        public static string ITEM_DISC_PO = "Discount for PO";
+
+        public static int ACC_COGS = 3;
+        public static int ACC_EXP = 6;
+        public static int ACC_INCOME = 8;
+        public static int ACC_OTHER_ASSET = 11;
+        public static int ACC_OTHER_INCOME = 15;
+
+        public class TaxList
+        {
+            public string Code { get; set; }
+            public string Description { get; set; }
+            public double Rate { get; set; }
+            public string PayableTo { get; set; }
+        }
+
+        public class TaxGroup
+        {
+            public string Code { get; set; }
+            public string Description { get; set; }
+            public List<string> TaxItems { get; set; }
+        }
+
+        public static bool AddSalesperson2(string sValue, string sInitial)
+        {
+            IMsgSetRequest requestMsgSet;
+            try
+            {
+                Program.WriteToFile(string.Format("Adding sales person {0}", sValue));
+                requestMsgSet = sessionManager.CreateMsgSetRequest(DB.oAccountingPref.sQBCountry, (short)DB.oAccountingPref.iQBFCVersion, 0);
+                requestMsgSet.Attributes.OnError = ENRqOnError.roeStop;
+
+                if (!QueryEmployee(sValue))
+                {
+                    AddEmployee(sValue);
+                }
+
+                ISalesRepAdd SalesRepAdd = requestMsgSet.AppendSalesRepAddRq();
+                SalesRepAdd.Initial.SetValue(sInitial);
+                SalesRepAdd.IsActive.SetValue(true);
+                SalesRepAdd.SalesRepEntityRef.FullName.SetValue(sValue);
+
+                IMsgSetResponse responseMsgSet = sessionManager.DoRequests(requestMsgSet);
+                if (responseMsgSet != null)
+                {
+                    IResponseList responseList = responseMsgSet.ResponseList;
+                    if (responseList != null)
+                    {
+                        IResponse response = responseList.GetAt(0);
+                        if (!(response.StatusCode < 0))
+                        {
+                            if (response.Detail != null)
+                                return true;
+                            else
+                                Program.WriteToFile(string.Format("AddCustomerType: {0} {1}", response.StatusCode, response.StatusMessage));
+                        }
+                    }
+                }
+
+                return false;
+            }
+            catch (Exception ex)
+            {
+                Program.WriteToFile(string.Format("AddCustomerType: Error {0}", ex.Message));
+                return false;
+            }
+        }
+
+        private static bool QueryTaxGroups(string sValue)
+        {
+            try
+            {
+                bool bFound = false;
+                Program.WriteToFile(string.Format("Pulling Sales Tax Group", sValue));
+
+                IMsgSetRequest requestMsgSet = sessionManager.CreateMsgSetRequest(DB.oAccountingPref.sQBCountry, (short)DB.oAccountingPref.iQBFCVersion, 0);
+                requestMsgSet.Attributes.OnError = ENRqOnError.roeStop;
+
+                IItemSalesTaxGroupQuery ItemSalesTaxGroupQuery = requestMsgSet.AppendItemSalesTaxGroupQueryRq();
+                if (DB.oAccountingPref.iQBFCVersion == 13)
+                {
+                    ItemSalesTaxGroupQuery.ORListQuery.FullNameList.Add(sValue);
+                }
+                else
+                {
+                    ItemSalesTaxGroupQuery.ORListQuery.ListFilter.ORNameFilter.NameFilter.MatchCriterion.SetValue(ENMatchCriterion.mcContains);
+                    ItemSalesTaxGroupQuery.ORListQuery.ListFilter.ORNameFilter.NameFilter.Name.SetValue(sValue);
+                }
+
+                IMsgSetResponse responseMsgSet = sessionManager.DoRequests(requestMsgSet);
+                if (responseMsgSet != null)
+                {
+                    IResponseList responseList = responseMsgSet.ResponseList;
+                    if (responseList != null)
+                    {
+                        IResponse response = responseList.GetAt(0);
+                        if (!(response.StatusCode < 0))
+                        {
+                            if (response.Detail != null)
+                            {
+                                bFound = true;
+                            }
+                        }
+                    }
+                }
+
+                Program.WriteToFile(string.Format("Item {0} {1}", sValue, bFound ? " found" : " not found"));
+                return bFound;
+            }
+            catch (Exception ex)
+            {
+                Program.WriteToFile(string.Format("QueryItemInventory: Error {0}", ex.Message));
+                return false;
+            }
+        }
+
+        public static bool ImportTaxes()
+        {
+            string sName = "";
+            bool bFound = false;
+            List<TaxList> taxlist = new List<TaxList>();
+            List<TaxGroup> taxgroup = new List<TaxGroup>();
+
+            try
+            {
+                Program.WriteToFile(string.Format("Getting Tax Items"));
+                Program.WriteToFile(string.Format("Country {0}", DB.oAccountingPref.sQBCountry));
+                Program.WriteToFile(string.Format("QBFC Version {0}", DB.oAccountingPref.iQBFCVersion));
+
+                IMsgSetRequest requestMsgSet = sessionManager.CreateMsgSetRequest(DB.oAccountingPref.sQBCountry, (short)DB.oAccountingPref.iQBFCVersion, 0);
+                requestMsgSet.Attributes.OnError = ENRqOnError.roeStop;
+
+                IItemQuery ItemQuery = requestMsgSet.AppendItemQueryRq();
+
+                IMsgSetResponse responseMsgSet = sessionManager.DoRequests(requestMsgSet);
+                if (responseMsgSet != null)
+                {
+                    IResponseList responseList = responseMsgSet.ResponseList;
+                    if (responseList != null)
+                    {
+                        IResponse response = responseList.GetAt(0);
+                        if (!(response.StatusCode < 0))
+                        {
+                            IORItemRetList itemList = response.Detail as IORItemRetList;
+                            for (int i = 0; i < itemList.Count; i++)
+                            {
+                                try
+                                {
+                                    IORItemRet add = itemList.GetAt(i);
+
+                                    if (add.ItemSalesTaxGroupRet != null)
+                                    {
+                                        sName = string.Format("{0} (Tax Group)", add.ItemSalesTaxGroupRet.Name.GetValue());
+
+                                        TaxGroup t = new TaxGroup();
+                                        t.Code = add.ItemSalesTaxGroupRet.Name.GetValue();
+                                        
+                                        if (add.ItemSalesTaxGroupRet.ItemDesc != null)
+                                            t.Description = add.ItemSalesTaxGroupRet.ItemDesc.GetValue();
+                                        else
+                                            t.Description = add.ItemSalesTaxGroupRet.Name.GetValue();
+
+                                        List<string> sTaxItems = new List<string>();
+                                        for (int h = 0; h < add.ItemSalesTaxGroupRet.ItemSalesTaxRefList.Count; h++)
+                                        {
+                                            var ssRef = add.ItemSalesTaxGroupRet.ItemSalesTaxRefList.GetAt(h);
+
+                                            if (ssRef.ListID != null)
+                                            {
+                                                string x = ssRef.ListID.GetValue();
+                                            }
+
+                                            if (ssRef.FullName != null)
+                                            {
+                                                sTaxItems.Add(ssRef.FullName.GetValue());
+                                            }
+                                        }
+                                        t.TaxItems = sTaxItems;
+                                        taxgroup.Add(t);
+                                    }
+                                    else if (add.ItemSalesTaxRet != null)
+                                    {
+                                        sName = string.Format("{0} (Tax Item)", add.ItemSalesTaxRet.Name.GetValue());
+
+                                        TaxList t = new TaxList();
+                                        t.Code = add.ItemSalesTaxRet.Name.GetValue();
+                                        if (add.ItemSalesTaxRet.ItemDesc != null)
+                                            t.Description = add.ItemSalesTaxRet.ItemDesc.GetValue();
+                                        else
+                                            t.Description = add.ItemSalesTaxRet.Name.GetValue();
+                                        t.Rate = add.ItemSalesTaxRet.TaxRate.GetValue();
+                                        t.PayableTo = add.ItemSalesTaxRet.TaxVendorRef.FullName.GetValue();
+                                        taxlist.Add(t);
+                                    }
+                                }
+                                catch(Exception ex)
+                                {
+                                    Program.WriteToFile(string.Format("Tax ({0}) Error: {1}", sName, ex.Message));
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Program.WriteToFile(string.Format("QueryTaxItems: Error {0}", ex.Message));
+            }
+
+            DB.AddTaxItems(taxlist);
+            DB.AddTaxGroups(taxgroup);
+            DB.AddTaxItemsToGroup(taxgroup);
+
+            return bFound;
+        }
+    }
+}

@@ -2,13 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Interop;
-using Interop.QBFC11;
-using Interop.QBFC12;
 using Interop.QBFC13;
-using Interop.QBFC14;
-using Interop.QBFC15;
-using Interop.QBFC16;
-using Interop.QBFC4;
 using System.Data.SqlClient;
 
 namespace QuickBooksDesktop

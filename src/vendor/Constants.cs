@@ -21,4 +21,11 @@ namespace QuickBooksDesktop
         Expense,
         TaxPlaceHolder
     }
+
+    public enum MSInventoryItemType
+    {
+        Inventory,
+        NonInventory,
+        Service
+    }
 }

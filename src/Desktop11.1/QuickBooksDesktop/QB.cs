@@ -193,7 +193,7 @@ namespace QuickBooksDesktop
                         }
                         else
                         if (DB.oAccountingPref.iAccountExportType == 0 &&  //No export 
-                            invoice.sType.Equals("PB") && DB.oPref.bAllShipToTaxes && (TransactionLineTypeEnum)SQLreader2["iLineType"] == TransactionLineTypeEnum.Service)
+                            invoice.sType.Equals("PB") && DB.oPref.bAllShipToTaxes && (TransactionLineTypeEnum)SQLreader2["iLineType"] == TransactionLineTypeEnum.PeriodCharge)
                         {
                             lineItems.AddRange(DB.addPeriodInvoicebyLocation(Convert.ToInt32(SQLreader2["lngLineNumber"]), sInvNumber, lSECID.Value, dLineTotal, (Convert.ToDouble(SQLreader2["dblTax"]) > 0), iLicenseId));
                             taxCollected = true;

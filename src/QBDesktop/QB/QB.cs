@@ -12,8 +12,7 @@ namespace QuickBooksDesktop
         {
             try
             {
-                System.Type sessionManagerType = System.Type.GetTypeFromCLSID(new System.Guid("22E885D7-FB0B-49E3-B905-CCA6BD526B52"));
-                sessionManager = (QBSessionManager)Activator.CreateInstance(sessionManagerType);
+                sessionManager = new QBSessionManager();
                 sessionManager.OpenConnection("", "Miracle Service v11");
                 sessionManager.BeginSession(DB.oAccountingPref.sCompanyPath, ENOpenMode.omDontCare);
                 Console.WriteLine("Connected to QuickBooks");

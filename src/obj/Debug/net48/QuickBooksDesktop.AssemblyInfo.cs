@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("QuickBooksDesktop")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+3e413da20fca8ef28a2a912c2cd4633c7afb92aa")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+b1ef789b7f9263102823308a3ba185674141a6cd")]
 [assembly: System.Reflection.AssemblyProductAttribute("QuickBooksDesktop")]
 [assembly: System.Reflection.AssemblyTitleAttribute("QuickBooksDesktop")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]

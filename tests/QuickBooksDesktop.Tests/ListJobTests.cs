@@ -35,5 +35,63 @@ INSERT INTO tblBillTo VALUES ('C100', 'C200');";
             Assert.Equal("30", TestCompany.Value(company.Element("StandardTerms"), "StdDiscountDays"));
             Assert.Equal("1", TestCompany.Scalar("SELECT ysnExported FROM tblCustomers WHERE CustomerID = 'C100'"));
         }
+
+        private const string SUPPLIERS_AND_ITEMS = @"
+INSERT INTO tblSuppliers (SupplierID, SupplierName, Address1, City, State, ZipCode, Country, strAttention, TypeofSupplier, FedTaxID, PaymentTerms, Phone, CreditLimit, lngTaxGroupID)
+VALUES ('S100', 'Parts Supply Co', '10 Dock Rd', 'Buffalo', 'NY', '14201', 'USA', 'Sam Lee', 'Parts', '12-3456789', 'Net 30', '555-0300', 20000, 1);
+INSERT INTO tblTaxList (TaxCode, TaxRate) VALUES ('NYS', 0.04);
+INSERT INTO tblTaxCategoryCode VALUES (1, 1);
+INSERT INTO tblCategory VALUES (1, 'Parts');
+INSERT INTO tblInventory (ItemNumber, Description, CategoryID, SupplierID, SupplierPartNumber, ysnCategoryPrefix, Cost, Retail, dblQIS, iItemType, lngTaxCategoryID)
+VALUES ('TONER-1', 'Black toner', 1, 'S100', 'PS-T1', 1, 60, 120, 25, 0, 1), ('INSTALL', 'Installation', 1, 'S100', '', 0, 0, 150, 0, 2, 0);
+INSERT INTO tblInventoryStockProf VALUES ('TONER-1', 'MAIN', 5), ('INSTALL', 'MAIN', 0);";
+
+        [Fact]
+        public void CreateSupplier_AddsVendorWithTypeAndTerms_ThenFindsIt()
+        {
+            TestCompany.Start(SUPPLIERS_AND_ITEMS);
+            Assert.True(QB.createSupplier("S100"));
+            Assert.True(QB.createSupplier("S100"));
+            XElement company = TestCompany.Finish();
+
+            XElement vendor = company.Elements("Vendor").Single();
+            Assert.Equal("S100", TestCompany.Value(vendor, "Name"));
+            Assert.Equal("Parts Supply Co", TestCompany.Value(vendor, "CompanyName"));
+            Assert.Equal("Buffalo", TestCompany.Value(vendor, "VendorAddress/City"));
+            Assert.Equal("Parts", TestCompany.Value(vendor, "VendorTypeRef/FullName"));
+            Assert.Equal("Net 30", TestCompany.Value(vendor, "TermsRef/FullName"));
+            Assert.Equal("12-3456789", TestCompany.Value(vendor, "VendorTaxIdent"));
+            Assert.Equal("Parts", TestCompany.Value(company.Element("VendorType"), "Name"));
+            Assert.Equal("1", TestCompany.Scalar("SELECT ysnExported FROM tblSuppliers WHERE SupplierID = 'S100'"));
+        }
+
+        [Fact]
+        public void CreateItem_AddsInventoryItemUnderCategoryWithAccountsAndVendor_AndServiceItem()
+        {
+            TestCompany.Start(SUPPLIERS_AND_ITEMS);
+            Assert.True(QB.createSupplier("S100"));
+            Assert.True(QB.createItem("TONER-1"));
+            Assert.True(QB.createItem("INSTALL"));
+            Assert.True(QB.createItem("TONER-1"));
+            XElement company = TestCompany.Finish();
+
+            XElement item = company.Elements("ItemInventory").Single();
+            Assert.Equal("TONER-1", TestCompany.Value(item, "Name"));
+            Assert.Equal("Parts", TestCompany.Value(item, "ParentRef/FullName"));
+            Assert.Equal("60", TestCompany.Value(item, "PurchaseCost"));
+            Assert.Equal("120", TestCompany.Value(item, "SalesPrice"));
+            Assert.Equal("25", TestCompany.Value(item, "QuantityOnHand"));
+            Assert.Equal("S100", TestCompany.Value(item, "PrefVendorRef/FullName"));
+            Assert.Equal("TAX", TestCompany.Value(item, "SalesTaxCodeRef/FullName"));
+            Assert.Equal("Parts Cost", TestCompany.Value(item, "COGSAccountRef/FullName"));
+            Assert.Equal("Parts Inventory", TestCompany.Value(item, "AssetAccountRef/FullName"));
+            Assert.Equal("Parts Sales", TestCompany.Value(item, "IncomeAccountRef/FullName"));
+            Assert.Equal(new[] { "atCostOfGoodsSold", "atOtherCurrentAsset", "atIncome" }, company.Elements("Account").Select(a => TestCompany.Value(a, "AccountType")));
+
+            XElement service = company.Elements("ItemService").Single();
+            Assert.Equal("NON", TestCompany.Value(service, "SalesTaxCodeRef/FullName"));
+            Assert.Equal("150", TestCompany.Value(service, "ORSalesPurchase/SalesOrPurchase/ORPrice/Price"));
+            Assert.Equal("2", TestCompany.Scalar("SELECT COUNT(*) FROM tblInventory WHERE ysnExported = 1"));
+        }
     }
 }

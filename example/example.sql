@@ -42,3 +42,29 @@ INSERT INTO tblInventory (ItemNumber, Description, CategoryID, SupplierID, Suppl
  ('CABLE', 'Network cable', 1, 'S200', 'CW-9', 0, 2, 5, 0, 1, 1),
  ('INSTALL', 'Installation service', 2, 'S100', '', 0, 0, 150, 0, 2, 0);
 INSERT INTO tblInventoryStockProf VALUES ('TONER-1', 'MAIN', 5), ('CABLE', 'MAIN', 0), ('INSTALL', 'MAIN', 0);
+
+-- Invoices: INV1001 service (SB), INV1002 sales (SI), INV1003 period billing (PB)
+INSERT INTO tblExpenseTypes VALUES (1, 'Parking', 'Parking fees');
+INSERT INTO tblRequester VALUES (1, 'Pat', 'Jones');
+INSERT INTO tblServiceRequest VALUES (1, 1);
+INSERT INTO tblInvoice (strInvoiceNumber, strType, dtmDate, strBillTo, strShipTo, strCustomerPO, strPaymentTerms, strSalesman, memComments, dblSubtotal, dblOC, dblExpense, dblDiscount, dblTax, lngTransactionTypeID) VALUES
+ ('INV1001', 'SB', '2026-11-02', 'C100', 'C100', 'PO-77', 'Net 30', 'John Smith', 'Printer repair', 330, 15, 10, 0, 17.00, 1),
+ ('INV1002', 'SI', '2026-11-03', 'C200', 'C200', '', 'Net 30', '', 'Counter sale', 255, 0, 0, 24, 9.60, NULL),
+ ('INV1003', 'PB', '2026-11-04', 'C100', 'C100', '', 'Net 30', 'John Smith', 'November contract', 300, 0, 0, 0, 24.00, NULL);
+INSERT INTO tblServiceTask VALUES ('T1001', 1, 'INV1001', 'Replaced toner and cleaned rollers', '2026-11-01', 'STD', 'STD');
+INSERT INTO tblInvoiceLineItem (lngLineNumber, strInvoiceNumber, strItemNumber, strDescription, dblQS, dblPrice, dblTax, iLineType) VALUES
+ (1, 'INV1001', NULL, 'Total Labor : 2.00 hours', 2, 85, 6.80, 1),
+ (2, 'INV1001', NULL, 'Total Travel : 1.00 hours', 1, 40, 0, 2),
+ (3, 'INV1001', 'TONER-1', 'Black toner cartridge', 1, 120, 9.60, 3),
+ (4, 'INV1002', 'TONER-1', 'Black toner cartridge', 2, 120, 9.60, 3),
+ (5, 'INV1002', 'CABLE', 'Network cable', 3, 5, 0, 3),
+ (6, 'INV1003', NULL, 'Period Charge November', 1, 300, 24.00, 4);
+INSERT INTO tblInvoiceLineItemDetail (lngLineNumber, dblQuantity, dblPrice, strWarehouseID) VALUES
+ (1, 2, 85, NULL), (2, 1, 40, NULL), (3, 1, 120, 'MAIN'), (4, 2, 120, 'MAIN'), (5, 3, 5, 'MAIN'), (6, 1, 300, NULL);
+INSERT INTO tblInvoiceLineItemDiscount (lngLineNumber, strDescription, dblRate) VALUES (4, 'Loyalty discount', 0.10);
+INSERT INTO tblInvoiceLineItemTaxDetail (lngLineNumber, lngTaxID, strTaxName, dblTax, dblTaxRate) VALUES
+ (1, 1, 'NYS', 3.40, 0.04), (1, 2, 'ALB', 3.40, 0.04), (3, 1, 'NYS', 4.80, 0.04), (3, 2, 'ALB', 4.80, 0.04),
+ (4, 1, 'NYS', 4.80, 0.04), (4, 2, 'ALB', 4.80, 0.04), (6, 1, 'NYS', 12.00, 0.04), (6, 2, 'ALB', 12.00, 0.04);
+INSERT INTO tblInvoiceOC VALUES (1, 'INV1001', 'Shipping', 15);
+INSERT INTO tblInvoiceOCTaxDetail VALUES (1, 1, 'NYS', 0.60, 0.04);
+INSERT INTO tblInvoiceExpenses VALUES (1, 'INV1001', 1, 'Parking downtown', 10, 8);

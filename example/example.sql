@@ -68,3 +68,18 @@ INSERT INTO tblInvoiceLineItemTaxDetail (lngLineNumber, lngTaxID, strTaxName, db
 INSERT INTO tblInvoiceOC VALUES (1, 'INV1001', 'Shipping', 15);
 INSERT INTO tblInvoiceOCTaxDetail VALUES (1, 1, 'NYS', 0.60, 0.04);
 INSERT INTO tblInvoiceExpenses VALUES (1, 'INV1001', 1, 'Parking downtown', 10, 8);
+
+-- Consolidated invoice CON500: service invoices INV1004 and INV1005 billed as one
+INSERT INTO tblInvoiceConsolidated VALUES (500, 'CON500', '2026-11-30', 'PO-CON-9', 'November service calls');
+INSERT INTO tblInvoice (strInvoiceNumber, strType, dtmDate, strBillTo, strShipTo, strPaymentTerms, strSalesman, dblSubtotal, dblTax, lngConsolidateID) VALUES
+ ('INV1004', 'SB', '2026-11-10', 'C100', 'C100', 'Net 30', 'John Smith', 85, 6.80, 500),
+ ('INV1005', 'SB', '2026-11-20', 'C100', 'C100', 'Net 30', 'John Smith', 160, 4.80, 500);
+INSERT INTO tblInvoiceConsolidatedDetail VALUES (500, 'INV1004'), (500, 'INV1005');
+INSERT INTO tblServiceTask VALUES ('T1004', 1, 'INV1004', '', '2026-11-10', 'STD', 'STD'), ('T1005', 1, 'INV1005', '', '2026-11-20', 'STD', 'STD');
+INSERT INTO tblInvoiceLineItem (lngLineNumber, strInvoiceNumber, strItemNumber, strDescription, dblQS, dblPrice, dblTax, iLineType) VALUES
+ (7, 'INV1004', NULL, 'Total Labor : 1.00 hours', 1, 85, 6.80, 1),
+ (8, 'INV1005', NULL, 'Total Travel : 1.00 hours', 1, 40, 0, 2),
+ (9, 'INV1005', 'TONER-1', 'Black toner cartridge', 1, 120, 4.80, 3);
+INSERT INTO tblInvoiceLineItemDetail (lngLineNumber, dblQuantity, dblPrice, strWarehouseID) VALUES (7, 1, 85, NULL), (8, 1, 40, NULL), (9, 1, 120, 'MAIN');
+INSERT INTO tblInvoiceLineItemTaxDetail (lngLineNumber, lngTaxID, strTaxName, dblTax, dblTaxRate) VALUES
+ (7, 1, 'NYS', 3.40, 0.04), (7, 2, 'ALB', 3.40, 0.04), (9, 1, 'NYS', 4.80, 0.04);

@@ -106,6 +106,31 @@ INSERT INTO tblInvoiceExpenses VALUES (1, 'INV1', 1, 'Parking downtown', 10, 8);
         }
 
         [Fact]
+        public void CreateConsolidatedInvoice_AddsOneInvoiceWithTheLinesOfEachInvoice_AndFlagsThem()
+        {
+            TestCompany.Start(INVOICES + @"
+INSERT INTO tblInvoiceConsolidated VALUES (500, 'CON500', '2026-11-30', 'PO-9', 'November calls');
+INSERT INTO tblInvoice (strInvoiceNumber, strType, dtmDate, strBillTo, strShipTo, strPaymentTerms, lngConsolidateID) VALUES ('INV4', 'SB', '2026-11-20', 'C100', 'C100', 'Net 30', 500);
+INSERT INTO tblInvoiceConsolidatedDetail VALUES (500, 'INV1'), (500, 'INV4');
+UPDATE tblInvoice SET lngConsolidateID = 500 WHERE strInvoiceNumber = 'INV1';
+INSERT INTO tblServiceTask VALUES ('T4', 1, 'INV4', '', '2026-11-20', 'STD', 'STD');
+INSERT INTO tblInvoiceLineItem (lngLineNumber, strInvoiceNumber, strDescription, dblQS, dblPrice, dblTax, iLineType) VALUES (7, 'INV4', 'Total Labor : 1.00 hours', 1, 85, 3.4, 1);
+INSERT INTO tblInvoiceLineItemDetail (lngLineNumber, dblQuantity, dblPrice) VALUES (7, 1, 85);
+INSERT INTO tblInvoiceLineItemTaxDetail (lngLineNumber, lngTaxID, strTaxName, dblTax, dblTaxRate) VALUES (7, 1, 'NYS', 3.4, 0.04);");
+            Assert.True(QB.createConsolidatedInvoice("CON500", 1000));
+            XElement company = TestCompany.Finish();
+
+            XElement invoice = company.Elements("Invoice").Single();
+            Assert.Equal("CON500", TestCompany.Value(invoice, "RefNumber"));
+            Assert.Equal("2026-11-30", TestCompany.Value(invoice, "TxnDate"));
+            Assert.Equal("PO-9", TestCompany.Value(invoice, "PONumber"));
+            Assert.Equal("November calls", TestCompany.Value(invoice, "Memo"));
+            Assert.Equal(new[] { "Labor STD|2|170|TAX", "Travel STD|1|40|NON", "TONER-1|1|120|TAX", "Misc Charge||15|TAX", "Parking|1|10|NON", "Labor STD|1|85|TAX", "Subtotal|||", "NYS||12.2|", "ALB||8.2|" }, Lines(invoice));
+            Assert.EndsWith("(Invoice#INV4 Task#T4)", invoice.Descendants("Desc").ElementAt(5).Value);
+            Assert.Equal("2", TestCompany.Scalar("SELECT COUNT(*) FROM tblInvoice WHERE lngConsolidateID = 500 AND ysnExported = 1"));
+        }
+
+        [Fact]
         public void GetAccount_PicksByTypeIdOrDescription_AndFallsBackToSuspense()
         {
             TestCompany.Start(INVOICES);

@@ -83,3 +83,23 @@ INSERT INTO tblInvoiceLineItem (lngLineNumber, strInvoiceNumber, strItemNumber, 
 INSERT INTO tblInvoiceLineItemDetail (lngLineNumber, dblQuantity, dblPrice, strWarehouseID) VALUES (7, 1, 85, NULL), (8, 1, 40, NULL), (9, 1, 120, 'MAIN');
 INSERT INTO tblInvoiceLineItemTaxDetail (lngLineNumber, lngTaxID, strTaxName, dblTax, dblTaxRate) VALUES
  (7, 1, 'NYS', 3.40, 0.04), (7, 2, 'ALB', 3.40, 0.04), (9, 1, 'NYS', 4.80, 0.04);
+
+-- Purchase orders PO1001 (a line discount, a taxed other charge) and PO1002
+INSERT INTO tblPO (strPONumber, strSupplierID, dtmDate, strPaymentTerms, memComments, dblSubtotal, dblOC, dblDiscount, dblTax, lngTransactionTypeID) VALUES
+ ('PO1001', 'S100', '2026-11-05', 'Net 30', 'Toner restock', 600, 25, 30, 1.00, 1),
+ ('PO1002', 'S200', '2026-11-06', 'Net 30', '', 200, 0, 0, 16.00, NULL);
+INSERT INTO tblPOLineItem VALUES (1, 'PO1001', 'TONER-1', 'Black toner cartridge', 10, 60, 0), (2, 'PO1002', 'CABLE', 'Network cable', 100, 2, 16.00);
+INSERT INTO tblPOLineItemDiscount VALUES (1, 'Volume discount', 0.05);
+INSERT INTO tblPOLineItemTaxDetail VALUES (2, 1, 'NYS', 8.00, 0.04), (2, 2, 'ALB', 8.00, 0.04);
+INSERT INTO tblPOOC VALUES (1, 'PO1001', 'Freight', 25);
+INSERT INTO tblPOOCTaxDetail VALUES (1, 1, 'NYS', 1.00, 0.04);
+
+-- Credit memos CM1001 (a returned part and an other charge) and CM1002
+INSERT INTO tblCreditMemo (strCreditNumber, strType, dtmDate, lShipToID, lBillToID, lngWarehouseID, lngSalesmanKeyID, strCustomerPO, memComments, dblSubtotal, dblTax) VALUES
+ ('CM1001', 'CR', '2026-11-12', 1, 2, 1, 1, 'PO-77', 'Returned toner', 130, 9.60),
+ ('CM1002', 'CR', '2026-11-13', 2, 2, 1, NULL, '', '', 15, 0);
+INSERT INTO tblCreditMemoLineItem VALUES
+ (1, 'CM1001', 'TONER-1', 'Black toner cartridge', 1, 120, 9.60, 0),
+ (2, 'CM1001', NULL, 'Restocking credit', 1, 10, 0, 1),
+ (3, 'CM1002', 'CABLE', 'Network cable', 3, 5, 0, 0);
+INSERT INTO tblCreditMemoLineItemTaxDetail VALUES (1, 1, 'NYS', 4.80, 0.04), (1, 2, 'ALB', 4.80, 0.04);

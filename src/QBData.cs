@@ -247,7 +247,7 @@ namespace QuickBooksDesktop
                     }
                     else
                     {
-                        bIsLineTaxable = DB.isLineTaxable((int)reader["lngOCID"], TransactionLineTypeEnum.OtherCharge);
+                        bIsLineTaxable = DB.addLineTax((int)reader["lngOCID"], TransactionLineTypeEnum.OtherCharge, "PO").Count > 0;
 
                         if (bIsLineTaxable)
                         {

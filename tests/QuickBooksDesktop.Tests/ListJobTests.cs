@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
@@ -34,6 +35,27 @@ INSERT INTO tblBillTo VALUES ('C100', 'C200');";
             Assert.Equal("John Smith", TestCompany.Value(company.Element("SalesRep"), "SalesRepEntityRef/FullName"));
             Assert.Equal("30", TestCompany.Value(company.Element("StandardTerms"), "StdDiscountDays"));
             Assert.Equal("1", TestCompany.Scalar("SELECT ysnExported FROM tblCustomers WHERE CustomerID = 'C100'"));
+        }
+
+        [Fact]
+        public void CreateCustomer_CanadianEditionByCompanyName_NamesItByCompanyWithSalesTaxCode()
+        {
+            TestCompany.Start(CUSTOMERS, "strPackage='QuickBooks CAN by Company Name'");
+            Assert.True(QB.createCustomer("C200", null));
+            XElement customer = TestCompany.Finish().Elements("Customer").Single();
+
+            Assert.Equal("Beta LLC", TestCompany.Value(customer, "Name"));
+            Assert.Equal("NY", TestCompany.Value(customer, "SalesTaxCodeRef/FullName"));
+            Assert.Null(customer.Element("ItemSalesTaxRef"));
+        }
+
+        [Fact]
+        public void CreateConnection_CompanyFileMissing_Fails()
+        {
+            TestCompany.Start("");
+            TestCompany.Finish();
+            File.Delete(DB.oAccountingPref.sCompanyPath);
+            Assert.False(QB.createConnection());
         }
 
         private const string SUPPLIERS_AND_ITEMS = @"

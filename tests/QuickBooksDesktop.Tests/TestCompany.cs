@@ -33,9 +33,9 @@ INSERT INTO tblAccounting_Accounts (AccountNumber, Type, AccountType, ID) VALUES
             File.WriteAllText(sCompanyFile, "<QBCompany/>");
             string sTables = Scalar("SELECT string_agg(tablename, ', ') FROM pg_tables WHERE schemaname = 'public'");
             Execute(string.Format("TRUNCATE {0} RESTART IDENTITY CASCADE; DROP TABLE IF EXISTS ztblDocumentSelectQBD;", sTables));
-            Execute(string.Format("INSERT INTO tblAccounting_Preferences (lngQBFCVersion, strPackage, iAccountExportType{0}) VALUES (13, 'QuickBooks US', 0{1});",
-                sPreferences.Length > 0 ? ", " + string.Join(", ", sPreferences.Split(',').Select(p => p.Split('=')[0])) : "",
-                sPreferences.Length > 0 ? ", " + string.Join(", ", sPreferences.Split(',').Select(p => p.Split('=')[1])) : ""));
+            Execute("INSERT INTO tblAccounting_Preferences (lngQBFCVersion, strPackage, iAccountExportType) VALUES (13, 'QuickBooks US', 0);");
+            if (sPreferences.Length > 0)
+                Execute("UPDATE tblAccounting_Preferences SET " + sPreferences);
             Execute(string.Format("INSERT INTO tblOptions VALUES ('{0}');", sCompanyFile) + BASE_ROWS + sRows);
 
             Program.sLogPath = Path.GetTempPath();

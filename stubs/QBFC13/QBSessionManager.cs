@@ -73,7 +73,7 @@ namespace Interop.QBFC13
                 XElement record = new XElement(sKind, request.Elements());
                 bool bTransaction = TRANSACTIONS.Contains(sKind);
                 string sName = FullName(record);
-                if (!bTransaction && Records(sKind == "Item" || sKind.StartsWith("Item") ? "Item" : sKind).Any(r => SameName(FullName(r), sName)))
+                if (!bTransaction && Records(sKind.StartsWith("Item") ? "Item" : sKind).Any(r => SameName(FullName(r), sName)))
                 {
                     iStatus = 3100;
                     sMessage = string.Format("The name \"{0}\" of the list element is already in use.", sName);

@@ -73,7 +73,12 @@ namespace Interop.QBFC13
                 XElement record = new XElement(sKind, request.Elements());
                 bool bTransaction = TRANSACTIONS.Contains(sKind);
                 string sName = FullName(record);
-                if (!bTransaction && Records(sKind.StartsWith("Item") ? "Item" : sKind).Any(r => SameName(FullName(r), sName)))
+                if (!bTransaction && string.IsNullOrEmpty(sName))
+                {
+                    iStatus = 3090;
+                    sMessage = string.Format("There is a missing element: the name of the {0} is empty.", sKind);
+                }
+                else if (!bTransaction && Records(sKind.StartsWith("Item") ? "Item" : sKind).Any(r => SameName(FullName(r), sName)))
                 {
                     iStatus = 3100;
                     sMessage = string.Format("The name \"{0}\" of the list element is already in use.", sName);
@@ -83,31 +88,6 @@ namespace Interop.QBFC13
                     record.AddFirst(new XElement(bTransaction ? "TxnID" : "ListID", string.Format("{0:X}-{1}", oCompany.Root.Elements().Count() + 1, NextSequence())),
                         new XElement("EditSequence", NextSequence()));
                     oCompany.Root.Add(record);
-                    oDetail = QBNode.Make(typeof(IQBBase), record, true);
-                }
-            }
-            else if (sRequest.EndsWith("Mod"))
-            {
-                string sListID = (string)request.Element("ListID");
-                XElement record = Records(sRequest.Substring(0, sRequest.Length - 3)).FirstOrDefault(r => (string)r.Element("ListID") == sListID);
-                if (record == null)
-                {
-                    iStatus = 3120;
-                    sMessage = string.Format("Object \"{0}\" specified in the request cannot be found.", sListID);
-                }
-                else if ((string)record.Element("EditSequence") != (string)request.Element("EditSequence"))
-                {
-                    iStatus = 3200;
-                    sMessage = "The provided edit sequence is out-of-date.";
-                }
-                else
-                {
-                    foreach (XElement value in request.Elements().Where(e => e.Name != "ListID" && e.Name != "EditSequence"))
-                    {
-                        record.Elements(value.Name).Remove();
-                        record.Add(value);
-                    }
-                    record.Element("EditSequence").Value = NextSequence();
                     oDetail = QBNode.Make(typeof(IQBBase), record, true);
                 }
             }

@@ -50,6 +50,14 @@ INSERT INTO tblBillTo VALUES ('C100', 'C200');";
         }
 
         [Fact]
+        public void CreateCustomer_NotInDatabase_IsRefusedAndNothingKept()
+        {
+            TestCompany.Start(CUSTOMERS);
+            Assert.False(QB.createCustomer("K99", null));
+            Assert.Empty(TestCompany.Finish().Elements("Customer"));
+        }
+
+        [Fact]
         public void CreateConnection_CompanyFileMissing_Fails()
         {
             TestCompany.Start("");

@@ -90,13 +90,14 @@ namespace QuickBooksDesktop
 
         public static Boolean createPO(String sNumber, int iLicenseId)
         {
+            System.Data.SqlClient.SqlDataReader reader = null, lineDiscountReader = null;
             try
             {
                 MSPurchaseOrder poTxn = new MSPurchaseOrder();
                 List<MSPOLineItem> lineItems = new List<MSPOLineItem>();
 
                 string strSQL = String.Format("SELECT tblPO.*, tblTransactionTypes.strDescription AS GroupType, tblPaymentTerms.sngNumDays FROM tblPO LEFT OUTER JOIN tblPaymentTerms ON tblPO.strPaymentTerms = tblPaymentTerms.PaymentTerm LEFT OUTER JOIN tblTransactionTypes ON tblPO.lngTransactionTypeID = tblTransactionTypes.lngTransactionTypeID WHERE tblPO.strPONumber = '{0}'", (sNumber ?? "").Replace("'", "''"));
-                System.Data.SqlClient.SqlDataReader reader = DB.getDataReader(DB.dbCommand, strSQL);
+                reader = DB.getDataReader(DB.dbCommand, strSQL);
 
                 reader.Read();
 
@@ -121,7 +122,7 @@ namespace QuickBooksDesktop
                     poTxn.sPaymentTerms = reader["strPaymentTerms"].ToString();
                     poTxn.sComments = reader["memComments"].ToString();
 
-                    poTxn.dtmDueDate = poTxn.dtmDate.AddDays(Convert.ToDouble(reader["sngNumDays"]));
+                    poTxn.dtmDueDate = poTxn.dtmDate.AddDays(reader["sngNumDays"] == DBNull.Value ? 0 : Convert.ToDouble(reader["sngNumDays"]));
                 }
                 else
                 {
@@ -185,7 +186,7 @@ namespace QuickBooksDesktop
 
                     /* Line Discount */
                     lineItems.Add(lineItem);
-                    System.Data.SqlClient.SqlDataReader lineDiscountReader = DB.getDataReader(DB.dbCommand2, $"SELECT * FROM tblPOLineItemDiscount WHERE lngLineNumber ={lineItem.iLineNumber}");
+                    lineDiscountReader = DB.getDataReader(DB.dbCommand2, $"SELECT * FROM tblPOLineItemDiscount WHERE lngLineNumber ={lineItem.iLineNumber}");
 
                     while (lineDiscountReader.Read())
                     {
@@ -325,6 +326,14 @@ namespace QuickBooksDesktop
             }
             catch (Exception e)
             {
+                if (reader != null && !reader.IsClosed)
+                {
+                    reader.Close();
+                }
+                if (lineDiscountReader != null && !lineDiscountReader.IsClosed)
+                {
+                    lineDiscountReader.Close();
+                }
                 Program.WriteToFile($"createPO: Error {e.Message}");
                 return false;
             }

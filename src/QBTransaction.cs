@@ -43,7 +43,11 @@ namespace QuickBooksDesktop
                         if (response.StatusCode >= 0)
                         {
                             if (response.Detail != null)
-                                bFound = true;
+                            {
+                                IItemServiceRetList itemRetList = (IItemServiceRetList)response.Detail;
+                                for (int i = 0; i < itemRetList.Count && !bFound; i++)
+                                    bFound = itemRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                            }
                         }
                     }
                 }
@@ -93,7 +97,11 @@ namespace QuickBooksDesktop
                         if (response.StatusCode >= 0)
                         {
                             if (response.Detail != null)
-                                bFound = true;
+                            {
+                                IItemNonInventoryRetList itemRetList = (IItemNonInventoryRetList)response.Detail;
+                                for (int i = 0; i < itemRetList.Count && !bFound; i++)
+                                    bFound = itemRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                            }
                         }
                     }
                 }
@@ -143,7 +151,11 @@ namespace QuickBooksDesktop
                         if (response.StatusCode >= 0)
                         {
                             if (response.Detail != null)
-                                bFound = true;
+                            {
+                                IItemInventoryRetList itemRetList = (IItemInventoryRetList)response.Detail;
+                                for (int i = 0; i < itemRetList.Count && !bFound; i++)
+                                    bFound = itemRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                            }
                         }
                     }
                 }
@@ -179,11 +191,12 @@ namespace QuickBooksDesktop
                 {
                     itemQuery.ORListQueryWithOwnerIDAndClass.ListWithClassFilter.ORNameFilter.NameFilter.MatchCriterion.SetValue(ENMatchCriterion.mcContains);
                     itemQuery.ORListQueryWithOwnerIDAndClass.ListWithClassFilter.ORNameFilter.NameFilter.Name.SetValue(sValue);
+                    itemQuery.ORListQueryWithOwnerIDAndClass.ListWithClassFilter.MaxReturned.SetValue(6);
                 }
-                itemQuery.ORListQueryWithOwnerIDAndClass.ListWithClassFilter.MaxReturned.SetValue(6);
 
                 itemQuery.IncludeRetElementList.Add("ListID");
                 itemQuery.IncludeRetElementList.Add("EditSequence");
+                itemQuery.IncludeRetElementList.Add("Name");
 
                 //Step 3: evaluate response
                 IMsgSetResponse responseSet = sessionManager.DoRequests(requestSet);
@@ -197,17 +210,19 @@ namespace QuickBooksDesktop
                         if (response.StatusCode >= 0)
                         {
                             IItemInventoryRetList pChildRetList = (IItemInventoryRetList)response.Detail;
-                            if (pChildRetList.Count > 0)
+                            if (pChildRetList != null && pChildRetList.Count > 0)
                             {
-                                IItemInventoryRet pChildRet = pChildRetList.GetAt(0);
-                                string sFullName = pChildRet.Name.GetValue();
-                                if (sFullName.ToUpper().Equals(sValue.ToUpper()))
+                                for (int i = 0; i < pChildRetList.Count && !bFound; i++)
                                 {
-                                    sListId = pChildRet.ListID.GetValue();
-                                    sEditSequence = pChildRet.EditSequence.GetValue();
-                                    bFound = true;
+                                    IItemInventoryRet pChildRet = pChildRetList.GetAt(i);
+                                    string sFullName = pChildRet.Name.GetValue();
+                                    if (sFullName.ToUpper().Equals(sValue.ToUpper()))
+                                    {
+                                        sListId = pChildRet.ListID.GetValue();
+                                        sEditSequence = pChildRet.EditSequence.GetValue();
+                                        bFound = true;
+                                    }
                                 }
-                                else return false;
                             }
                             else bFound = false;
                         }
@@ -371,6 +386,7 @@ namespace QuickBooksDesktop
 
                 //Step 2: add site query
                 IInventorySiteQuery siteQuery = requestSet.AppendInventorySiteQueryRq();
+                siteQuery.ORListQuery.FullNameList.Add(sValue);
 
                 //Step 3: evaluate response
                 IMsgSetResponse responseSet = sessionManager.DoRequests(requestSet);
@@ -392,7 +408,7 @@ namespace QuickBooksDesktop
                                 if (responseType == ENResponseType.rtInventorySiteQueryRs)
                                 {
                                     IInventorySiteRetList lProductRetList = (IInventorySiteRetList)response.Detail;
-                                    IInventorySiteRet lInventorySiteRet = lProductRetList.GetAt(1);
+                                    IInventorySiteRet lInventorySiteRet = lProductRetList.GetAt(0);
                                     if (lInventorySiteRet.Name != null)
                                     {
                                         string name = lInventorySiteRet.Name.GetValue();

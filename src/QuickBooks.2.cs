@@ -164,7 +164,7 @@ namespace QuickBooksDesktop
                         if (!(response.StatusCode < 0))
                         {
                             IORItemRetList itemList = response.Detail as IORItemRetList;
-                            for (int i = 0; i < itemList.Count; i++)
+                            for (int i = 0; itemList != null && i < itemList.Count; i++)
                             {
                                 try
                                 {
@@ -211,7 +211,8 @@ namespace QuickBooksDesktop
                                         else
                                             t.Description = add.ItemSalesTaxRet.Name.GetValue();
                                         t.Rate = add.ItemSalesTaxRet.TaxRate.GetValue();
-                                        t.PayableTo = add.ItemSalesTaxRet.TaxVendorRef.FullName.GetValue();
+                                        if (add.ItemSalesTaxRet.TaxVendorRef != null)
+                                            t.PayableTo = add.ItemSalesTaxRet.TaxVendorRef.FullName.GetValue();
                                         taxlist.Add(t);
                                     }
                                 }
@@ -220,6 +221,7 @@ namespace QuickBooksDesktop
                                     Program.WriteToFile(string.Format("Tax ({0}) Error: {1}", sName, ex.Message));
                                 }
                             }
+                            bFound = true;
                         }
                     }
                 }

@@ -100,7 +100,7 @@ namespace QuickBooksDesktop
                 IStandardTermsAdd oStandardTermsAdd = requestMsgSet.AppendStandardTermsAddRq();
 
                 oStandardTermsAdd.Name.SetValue(sValue);
-                oStandardTermsAdd.StdDiscountDays.SetValue(Convert.ToInt32(sNumDays));
+                oStandardTermsAdd.StdDueDays.SetValue(Convert.ToInt32(sNumDays));
 
                 IMsgSetResponse oResponseMsgSet = sessionManager.DoRequests(requestMsgSet);
                 if (oResponseMsgSet != null)
@@ -827,10 +827,10 @@ namespace QuickBooksDesktop
 
                 if (parts.Length == 3)
                 {
-                    oEmployeeAdd.MiddleName.SetValue(parts[2]);
-                    oEmployeeAdd.LastName.SetValue(parts[1]);
+                    oEmployeeAdd.MiddleName.SetValue(parts[1]);
+                    oEmployeeAdd.LastName.SetValue(parts[2]);
                 }
-                else
+                else if (parts.Length > 1)
                 {
                     oEmployeeAdd.LastName.SetValue(parts[1]);
                 }

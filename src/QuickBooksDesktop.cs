@@ -164,11 +164,12 @@ namespace QuickBooksDesktop
         #region GetAccountingPreferences
         public static void getAccountingPreferences()
         {
+            SqlDataReader dr = null;
             try
             {
                 string sql = "SELECT * FROM tblAccounting_Preferences";
 
-                SqlDataReader dr = DB.getDataReader(dbCommand, sql);
+                dr = DB.getDataReader(dbCommand, sql);
                 dr.Read();
 
                 if (dr.HasRows)
@@ -213,6 +214,10 @@ namespace QuickBooksDesktop
             }
             catch (Exception e)
             {
+                if (dr != null && !dr.IsClosed)
+                {
+                    dr.Close();
+                }
                 Program.WriteToFile(String.Format("db.getAccountingPreferences \r\n Error = {0}", e.ToString()));
             }
         }
@@ -328,8 +333,9 @@ namespace QuickBooksDesktop
                 
                 return sAccount;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Program.WriteToFile(String.Format("db.getAccount: Error {0}", e.Message));
                 return "";
             }
         }
@@ -912,7 +918,7 @@ namespace QuickBooksDesktop
                 // Serialized items
                 sql = string.Format("SELECT tblInvoiceLineItem.strItemNumber, tblInvoiceLineItem.lngLineNumber, tblInvoiceLineItem.dblTax, tblInvoiceLineItem.strDescription,         tblInvoiceLineItemDetail.strSerialNumber, tblInvoiceLineItemDetail.dblPrice, tblInvoiceLineItemDetail.strWarehouseID FROM tblInvoiceLineItem INNER JOIN tblInvoiceLineItemDetail ON tblInvoiceLineItem.lngLineNumber = tblInvoiceLineItemDetail.lngLineNumber WHERE tblInvoiceLineItem.lngLineNumber ={0}", iLineNumber);
 
-                dr = DB.getDataReader(dbCommand3, sql);
+                dr = DB.getDataReader(dbCommand4, sql);
                 while (dr.Read())
                 {
                     MSItem inventoryItem = DB.GetMSItem(dr["strItemNumber"].ToString());
@@ -938,7 +944,7 @@ namespace QuickBooksDesktop
                 dr.Close();
 
                 // Line Level Discount
-                dr = DB.getDataReader(dbCommand3, String.Format("SELECT * FROM tblInvoiceLineItemDiscount WHERE lngLineNumber ={0}", iLineNumber));
+                dr = DB.getDataReader(dbCommand4, String.Format("SELECT * FROM tblInvoiceLineItemDiscount WHERE lngLineNumber ={0}", iLineNumber));
                 while (dr.Read())
                 {
                     double dAmountDiscTemp = Convert.ToDouble(dr["dblAmount"]);
@@ -1095,7 +1101,7 @@ namespace QuickBooksDesktop
 
 
                 // if accessory list doesn't match processed amount - add another line
-                if ((dLineTotal - dAccessoryTotal) > 0.00)
+                if (dAccessoryTotal != 0.00 && (dLineTotal - dAccessoryTotal) > 0.00)
                 {
                     sql = string.Format("SELECT [strModelClass] + ' / ' + [strModelNumber] AS Name, tblServiceEquipmentContract.dblZoneCharge, tblServiceEquipmentContract.dblBaseCharge FROM (tblMCMN INNER JOIN tblServiceEquipment ON tblMCMN.lngMCMNID = tblServiceEquipment.lngMCMNID) INNER JOIN tblServiceEquipmentContract ON tblServiceEquipment.lngSEID = tblServiceEquipmentContract.lngSEID WHERE tblServiceEquipmentContract.lngSECID={0}", msInvoice.iSECID);
 
@@ -1327,8 +1333,9 @@ namespace QuickBooksDesktop
                 DB.dbCommand.CommandText = sql;
                 DB.dbCommand.ExecuteNonQuery();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Program.WriteToFile(String.Format("db.createBackendTable: Error {0}", e.Message));
             }
         }
 
@@ -1344,8 +1351,9 @@ namespace QuickBooksDesktop
                 DB.dbCommand.CommandText = sql;
                 DB.dbCommand.ExecuteNonQuery();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Program.WriteToFile(String.Format("db.addToBackendTable: Error {0}", e.Message));
             }
         }
 

@@ -11,6 +11,7 @@ namespace QuickBooksDesktop
     {
         public static bool createInvoice(String sNumber, int iLicenseId)
         {
+            SqlDataReader oReader = null, oReaderR = null;
             try
             {
                 MSInvoice oInvoice = new MSInvoice();
@@ -30,7 +31,7 @@ namespace QuickBooksDesktop
                                 LEFT OUTER JOIN tblRequester ON tblServiceRequest.lngRequesterID = tblRequester.RequesterID ON tblInvoice.strInvoiceNumber = tblServiceTask.strInvoiceNumber
                                 WHERE tblInvoice.strInvoiceNumber = '{0}'", (sNumber ?? "").Replace("'", "''"));
 
-                SqlDataReader oReader = DB.getDataReader(DB.dbCommand, sQuerry);
+                oReader = DB.getDataReader(DB.dbCommand, sQuerry);
                 oReader.Read();
                 if (oReader.HasRows)
                 {
@@ -77,8 +78,8 @@ namespace QuickBooksDesktop
                             var customerMsg = String.Format("{0} - {1}{2}",
                                 oReader["strServiceTaskNumber"].ToString(),
                                 date.ToShortDateString(),
-                                string.IsNullOrEmpty(oReader["FirstName"].ToString()) ? null : " - " + date.ToShortDateString() + " "
-                                + oReader["FirstName"].ToString());
+                                string.IsNullOrEmpty(oReader["FirstName"].ToString()) ? null : " - " + oReader["FirstName"].ToString() + " "
+                                + oReader["LastName"].ToString());
                             oInvoice.sCustomerMsg = customerMsg;
                         }
                     }
@@ -392,7 +393,7 @@ namespace QuickBooksDesktop
                                 oLines.Add(oLine);
 
 
-                                SqlDataReader oReaderR = DB.getDataReader(DB.dbCommand2, String.Format("SELECT * FROM tblInvoiceLineItemDiscount WHERE lngLineNumber ={0}", oLine.iLineNumber));
+                                oReaderR = DB.getDataReader(DB.dbCommand2, String.Format("SELECT * FROM tblInvoiceLineItemDiscount WHERE lngLineNumber ={0}", oLine.iLineNumber));
                                 while (oReaderR.Read())
                                 {
                                     double dBlDiscount = Math.Round(oLine.dLineTotal * Convert.ToDouble(oReaderR["dblRate"]), 2);
@@ -648,6 +649,14 @@ namespace QuickBooksDesktop
             }
             catch (Exception ex)
             {
+                if (oReader != null && !oReader.IsClosed)
+                {
+                    oReader.Close();
+                }
+                if (oReaderR != null && !oReaderR.IsClosed)
+                {
+                    oReaderR.Close();
+                }
                 Program.WriteToFile(String.Format("createInvoice: Error {0}", ex.Message));
                 return false;
             }

@@ -26,7 +26,8 @@ namespace QuickBooksDesktop
                     }
                     else if (lineItem.iLineType == TransactionLineTypeEnum.TaxPlaceHolder)
                     {
-                        AddCreditMemoLinesTaxesToReqSet(lineItem.lineTaxes, invoiceAdd, iLicenseId);
+                        if (!AddCreditMemoLinesTaxesToReqSet(lineItem.lineTaxes, invoiceAdd, iLicenseId))
+                            return false;
                         continue;
                     }
                     IORCreditMemoLineAdd invoiceLineAdd = invoiceAdd.ORCreditMemoLineAddList.Append();
@@ -590,7 +591,11 @@ namespace QuickBooksDesktop
                         {
                             if (response.Detail != null)
                             {
-                                bFound = true;
+                                IItemOtherChargeRetList itemRetList = (IItemOtherChargeRetList)response.Detail;
+                                for (int i = 0; i < itemRetList.Count && !bFound; i++)
+                                {
+                                    bFound = itemRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                }
                             }
                         }
                     }
@@ -634,7 +639,11 @@ namespace QuickBooksDesktop
                         {
                             if (response.Detail != null)
                             {
-                                bFound = true;
+                                IItemDiscountRetList itemRetList = (IItemDiscountRetList)response.Detail;
+                                for (int i = 0; i < itemRetList.Count && !bFound; i++)
+                                {
+                                    bFound = itemRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                }
                             }
                         }
                     }

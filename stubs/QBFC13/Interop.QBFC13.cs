@@ -74,12 +74,12 @@ namespace Interop.QBFC13
         IBSTRList IncludeRetElementList { get; }
     }
     public interface IItemQuery : IQBBase { }
-    public interface IInventorySiteQuery : IQBBase { }
+    public interface IInventorySiteQuery : IQBBase { IORListQuery ORListQuery { get; } }
 
     public interface ICustomerTypeAdd : IQBBase { IQBStringType Name { get; } }
     public interface IClassAdd : IQBBase { IQBStringType Name { get; } }
     public interface ICustomerMsgAdd : IQBBase { IQBStringType Name { get; } }
-    public interface IStandardTermsAdd : IQBBase { IQBStringType Name { get; } IQBIntType StdDiscountDays { get; } }
+    public interface IStandardTermsAdd : IQBBase { IQBStringType Name { get; } IQBIntType StdDiscountDays { get; } IQBIntType StdDueDays { get; } }
     public interface ISalesRepAdd : IQBBase { IQBStringType Initial { get; } IQBBoolType IsActive { get; } IQBBaseRef SalesRepEntityRef { get; } }
     public interface IEmployeeAdd : IQBBase { IQBStringType FirstName { get; } IQBStringType MiddleName { get; } IQBStringType LastName { get; } }
 
@@ -267,8 +267,16 @@ namespace Interop.QBFC13
     }
 
     public interface IPurchaseOrderRet : IQBBase { IQBIdType TxnID { get; } }
-    public interface IItemInventoryRet : IQBBase { IQBStringType Name { get; } IQBIdType ListID { get; } IQBStringType EditSequence { get; } }
+    public interface IItemInventoryRet : IQBBase { IQBStringType Name { get; } IQBStringType FullName { get; } IQBIdType ListID { get; } IQBStringType EditSequence { get; } }
     public interface IItemInventoryRetList : IQBBase { int Count { get; } IItemInventoryRet GetAt(int index); }
+    public interface IItemServiceRet : IQBBase { IQBStringType FullName { get; } }
+    public interface IItemServiceRetList : IQBBase { int Count { get; } IItemServiceRet GetAt(int index); }
+    public interface IItemNonInventoryRet : IQBBase { IQBStringType FullName { get; } }
+    public interface IItemNonInventoryRetList : IQBBase { int Count { get; } IItemNonInventoryRet GetAt(int index); }
+    public interface IItemOtherChargeRet : IQBBase { IQBStringType FullName { get; } }
+    public interface IItemOtherChargeRetList : IQBBase { int Count { get; } IItemOtherChargeRet GetAt(int index); }
+    public interface IItemDiscountRet : IQBBase { IQBStringType FullName { get; } }
+    public interface IItemDiscountRetList : IQBBase { int Count { get; } IItemDiscountRet GetAt(int index); }
     public interface ISalesRepRet : IQBBase { IQBBaseRef SalesRepEntityRef { get; } }
     public interface ISalesRepRetList : IQBBase { int Count { get; } ISalesRepRet GetAt(int index); }
     public interface IInventorySiteRet : IQBBase { IQBStringType Name { get; } IQBBaseRef ParentSiteRef { get; } }

@@ -112,9 +112,10 @@ namespace Interop.QBFC13
                 XElement maxReturned = request.Descendants("MaxReturned").FirstOrDefault();
                 if (maxReturned != null)
                     found = found.Take((int)maxReturned);
+                // each record answered is a copy that carries its full name, as QuickBooks answers list queries
                 List<object> items = found.Select(r => sKind == "Item"
                     ? QBNode.Make(typeof(IORItemRet), new XElement("ORItemRet", new XElement(r.Name.LocalName + "Ret", r.Elements())), true)
-                    : QBNode.Make(typeof(IQBBase), r, true)).ToList();
+                    : QBNode.Make(typeof(IQBBase), new XElement(r.Name, new XElement("FullName", FullName(r)), r.Elements()), true)).ToList();
                 if (items.Count == 0)
                 {
                     iStatus = 1;

@@ -76,6 +76,7 @@ namespace System.Data.SqlClient
     public class SqlCommand
     {
         private readonly SqlConnection oConnection;
+        private SqlDataReader oReader;
 
         public SqlCommand(string cmdText, SqlConnection connection)
         {
@@ -91,6 +92,7 @@ namespace System.Data.SqlClient
         // PostgreSQL allows one open reader on a connection: the reader takes its whole result here
         public SqlDataReader ExecuteReader()
         {
+            CheckNoOpenReader();
             using (NpgsqlCommand command = Prepare())
             using (NpgsqlDataReader reader = command.ExecuteReader())
             {
@@ -102,16 +104,25 @@ namespace System.Data.SqlClient
                     reader.GetValues(row);
                     rows.Add(row);
                 }
-                return new SqlDataReader(columns, rows);
+                oReader = new SqlDataReader(columns, rows);
+                return oReader;
             }
         }
 
         public int ExecuteNonQuery()
         {
+            CheckNoOpenReader();
             using (NpgsqlCommand command = Prepare())
             {
                 return command.ExecuteNonQuery();
             }
+        }
+
+        // as on SQL Server, a command runs nothing more while a reader it opened is still open
+        private void CheckNoOpenReader()
+        {
+            if (oReader != null && !oReader.IsClosed)
+                throw new InvalidOperationException("There is already an open DataReader associated with this Command which must be closed first.");
         }
 
         private NpgsqlCommand Prepare()

@@ -106,6 +106,57 @@ INSERT INTO tblInvoiceExpenses VALUES (1, 'INV1', 1, 'Parking downtown', 10, 8);
         }
 
         [Fact]
+        public void CreateInvoice_AfterAnInvoiceThatFailsWhileReading_NextInvoiceStillExports()
+        {
+            Program.bExportCustomerMsg = true;
+            TestCompany.Start(INVOICES + @"
+INSERT INTO tblInvoice (strInvoiceNumber, strType, dtmDate, strBillTo, strShipTo, strPaymentTerms) VALUES ('INV6', 'SB', '2026-11-07', 'C100', 'C100', 'Net 30');
+INSERT INTO tblServiceTask VALUES ('T6', 1, 'INV6', '', NULL, 'STD', 'STD');");
+            QB.createInvoice("INV6", 1000);
+            Assert.True(QB.createInvoice("INV2", 1000));
+            XElement company = TestCompany.Finish();
+            Program.bExportCustomerMsg = false;
+
+            Assert.Equal("INV2", TestCompany.Value(company.Elements("Invoice").Single(), "RefNumber"));
+        }
+
+        [Fact]
+        public void CreateInvoice_SerializedLinesOfInstall3775_AddTheItemWithItsAccountsAndTaxTheDiscount()
+        {
+            TestCompany.Start(INVOICES + @"
+INSERT INTO tblAccounting_Accounts (AccountNumber, Type, AccountType, ID) VALUES ('GST', 'ZT', '', NULL);
+INSERT INTO tblInvoice (strInvoiceNumber, strType, dtmDate, strBillTo, strShipTo, strPaymentTerms, dblSubtotal, dblTax) VALUES ('INV5', 'I', '2026-11-06', 'C100', 'C100', 'Net 30', 240, 9.6);
+INSERT INTO tblInvoiceLineItem (lngLineNumber, strInvoiceNumber, strItemNumber, strDescription, dblQS, dblPrice, dblTax, iLineType, ysnSerialized) VALUES (8, 'INV5', 'TONER-1', 'Toner', 2, 120, 9.6, 3, 1);
+INSERT INTO tblInvoiceLineItemDetail (lngLineNumber, dblQuantity, dblPrice, strSerialNumber) VALUES (8, 1, 120, 'SN1'), (8, 1, 120, 'SN2');
+INSERT INTO tblInvoiceLineItemDiscount (lngLineNumber, strDescription, dblAmount) VALUES (8, 'Loyalty', 24);", "strPackage='QuickBooks CAN'");
+            Assert.True(QB.createInvoice("INV5", 3775));
+            XElement company = TestCompany.Finish();
+
+            Assert.Equal(new[] { "TONER-1|1|120|TAX", "TONER-1|1|120|TAX", "Invoice Discount||-24|GST" }, Lines(Invoice(company, "INV5")).Take(3));
+            XElement item = company.Elements("ItemInventory").Single();
+            Assert.Equal("Parts Cost", TestCompany.Value(item, "COGSAccountRef/FullName"));
+            Assert.Equal("Parts Inventory", TestCompany.Value(item, "AssetAccountRef/FullName"));
+            Assert.Equal("Parts Sales", TestCompany.Value(item, "IncomeAccountRef/FullName"));
+        }
+
+        [Fact]
+        public void CreateInvoice_PeriodBillingByModelWithoutAccessories_BillsTheLineOnce()
+        {
+            TestCompany.Start(INVOICES + @"
+INSERT INTO tblMCMN VALUES (1, 'Copier', 'X100');
+INSERT INTO tblServiceEquipment (lngSEID, lngCategoryID, lngMCMNID) VALUES (1, 1, 1);
+INSERT INTO tblServiceEquipmentContract (lngSECID, lngSEID) VALUES (10, 1);
+UPDATE tblInvoice SET lngSECID = 10, lngSEID = 1 WHERE strInvoiceNumber = 'INV3';
+INSERT INTO tblQBItems VALUES ('MCMN (Copier / X100)', 'Copier X100', 'Copier charges');
+INSERT INTO tblAccounting_Accounts (AccountNumber, Type, AccountType, ID) VALUES ('Copier Income', 'MR', 'Copier / X100', NULL);", "iAccountExportType=2");
+            Assert.True(QB.createInvoice("INV3", 1000));
+            XElement company = TestCompany.Finish();
+
+            Assert.Equal(new[] { "Copier X100|1|300|TAX", "Subtotal|||", "NYS||24|" }, Lines(Invoice(company, "INV3")));
+            Assert.Equal("Copier Income", TestCompany.Value(company.Element("ItemService"), "ORSalesPurchase/SalesOrPurchase/AccountRef/FullName"));
+        }
+
+        [Fact]
         public void CreateConsolidatedInvoice_AddsOneInvoiceWithTheLinesOfEachInvoice_AndFlagsThem()
         {
             TestCompany.Start(INVOICES + @"
@@ -116,7 +167,11 @@ UPDATE tblInvoice SET lngConsolidateID = 500 WHERE strInvoiceNumber = 'INV1';
 INSERT INTO tblServiceTask VALUES ('T4', 1, 'INV4', '', '2026-11-20', 'STD', 'STD');
 INSERT INTO tblInvoiceLineItem (lngLineNumber, strInvoiceNumber, strDescription, dblQS, dblPrice, dblTax, iLineType) VALUES (7, 'INV4', 'Total Labor : 1.00 hours', 1, 85, 3.4, 1);
 INSERT INTO tblInvoiceLineItemDetail (lngLineNumber, dblQuantity, dblPrice) VALUES (7, 1, 85);
-INSERT INTO tblInvoiceLineItemTaxDetail (lngLineNumber, lngTaxID, strTaxName, dblTax, dblTaxRate) VALUES (7, 1, 'NYS', 3.4, 0.04);");
+INSERT INTO tblInvoiceLineItemTaxDetail (lngLineNumber, lngTaxID, strTaxName, dblTax, dblTaxRate) VALUES (7, 1, 'NYS', 3.4, 0.04);
+INSERT INTO tblInvoiceConsolidated VALUES (600, 'CON600', '2026-11-30', '', '');
+INSERT INTO tblInvoice (strInvoiceNumber, strType, dtmDate, strBillTo, strShipTo, strPaymentTerms, lngConsolidateID) VALUES ('INV9', 'SB', '2026-11-21', 'C100', 'C100', 'COD', 600);
+INSERT INTO tblInvoiceConsolidatedDetail VALUES (600, 'INV9');");
+            Assert.False(QB.createConsolidatedInvoice("CON600", 1000));
             Assert.True(QB.createConsolidatedInvoice("CON500", 1000));
             XElement company = TestCompany.Finish();
 

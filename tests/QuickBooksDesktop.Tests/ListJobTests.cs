@@ -9,7 +9,7 @@ namespace QuickBooksDesktop.Tests
     {
         private const string CUSTOMERS = @"
 INSERT INTO tblCustomers (CustomerID, CompanyName, Address1, City, State, ZipCode, Country, strAttention, TypeofCustomer, TaxGroupID, Comments, strDefaultPaymentTerm, Phone, CreditLimit, strSalesperson)
-VALUES ('C100', 'Acme Corp', '1 Main St', 'Albany', 'NY', '12207', 'USA', 'Jane Doe', 'Commercial', 1, 'Good payer', 'Net 30', '555-0100', 5000, 'John Smith'),
+VALUES ('C100', 'Acme Corp', '1 Main St', 'Albany', 'NY', '12207', 'USA', 'Jane Doe', 'Commercial', 1, 'Good payer', 'Net 30', '555-0100', 5000, 'John Q Smith'),
        ('C200', 'Beta LLC', '2 Side St', 'Troy', 'NY', '12180', 'USA', '', '', 1, '', '', '555-0200', 0, '');
 INSERT INTO tblBillTo VALUES ('C100', 'C200');";
 
@@ -28,12 +28,14 @@ INSERT INTO tblBillTo VALUES ('C100', 'C200');";
             Assert.Equal("Troy", TestCompany.Value(customer, "BillAddress/City"));
             Assert.Equal("Albany", TestCompany.Value(customer, "ShipAddress/City"));
             Assert.Equal("5000", TestCompany.Value(customer, "CreditLimit"));
-            Assert.Equal("JS", TestCompany.Value(customer, "SalesRepRef/FullName"));
+            Assert.Equal("JQS", TestCompany.Value(customer, "SalesRepRef/FullName"));
             Assert.Equal("Commercial", TestCompany.Value(customer, "CustomerTypeRef/FullName"));
             Assert.Equal("Net 30", TestCompany.Value(customer, "TermsRef/FullName"));
             Assert.Equal("NY", TestCompany.Value(customer, "ItemSalesTaxRef/FullName"));
-            Assert.Equal("John Smith", TestCompany.Value(company.Element("SalesRep"), "SalesRepEntityRef/FullName"));
-            Assert.Equal("30", TestCompany.Value(company.Element("StandardTerms"), "StdDiscountDays"));
+            Assert.Equal("John Q Smith", TestCompany.Value(company.Element("SalesRep"), "SalesRepEntityRef/FullName"));
+            Assert.Equal(new[] { "John", "Q", "Smith" }, new[] { "FirstName", "MiddleName", "LastName" }.Select(n => TestCompany.Value(company.Element("Employee"), n)));
+            Assert.Equal("30", TestCompany.Value(company.Element("StandardTerms"), "StdDueDays"));
+            Assert.Null(company.Element("StandardTerms").Element("StdDiscountDays"));
             Assert.Equal("1", TestCompany.Scalar("SELECT ysnExported FROM tblCustomers WHERE CustomerID = 'C100'"));
         }
 
@@ -73,8 +75,9 @@ INSERT INTO tblTaxList (TaxCode, TaxRate) VALUES ('NYS', 0.04);
 INSERT INTO tblTaxCategoryCode VALUES (1, 1);
 INSERT INTO tblCategory VALUES (1, 'Parts');
 INSERT INTO tblInventory (ItemNumber, Description, CategoryID, SupplierID, SupplierPartNumber, ysnCategoryPrefix, Cost, Retail, dblQIS, iItemType, lngTaxCategoryID)
-VALUES ('TONER-1', 'Black toner', 1, 'S100', 'PS-T1', 1, 60, 120, 25, 0, 1), ('INSTALL', 'Installation', 1, 'S100', '', 0, 0, 150, 0, 2, 0);
-INSERT INTO tblInventoryStockProf VALUES ('TONER-1', 'MAIN', 5), ('INSTALL', 'MAIN', 0);";
+VALUES ('TONER-1', 'Black toner', 1, 'S100', 'PS-T1', 1, 60, 120, 25, 0, 1), ('INSTALL', 'Installation', 1, 'S100', '', 0, 0, 150, 0, 2, 0),
+ ('TONER-10', 'Toner pack', 1, 'S100', '', 1, 500, 900, 2, 0, 1), ('INSTALL-2', 'Second install', 1, 'S100', '', 0, 0, 90, 0, 2, 0);
+INSERT INTO tblInventoryStockProf VALUES ('TONER-1', 'MAIN', 5), ('INSTALL', 'MAIN', 0), ('TONER-10', 'MAIN', 0), ('INSTALL-2', 'MAIN', 0);";
 
         [Fact]
         public void CreateSupplier_AddsVendorWithTypeAndTerms_ThenFindsIt()
@@ -122,6 +125,21 @@ INSERT INTO tblInventoryStockProf VALUES ('TONER-1', 'MAIN', 5), ('INSTALL', 'MA
             Assert.Equal("NON", TestCompany.Value(service, "SalesTaxCodeRef/FullName"));
             Assert.Equal("150", TestCompany.Value(service, "ORSalesPurchase/SalesOrPurchase/ORPrice/Price"));
             Assert.Equal("2", TestCompany.Scalar("SELECT COUNT(*) FROM tblInventory WHERE ysnExported = 1"));
+        }
+
+        [Fact]
+        public void CreateItem_OlderQBFCVersion_AddsItemsWhoseNamesArePartOfExistingOnes()
+        {
+            TestCompany.Start(SUPPLIERS_AND_ITEMS, "lngQBFCVersion=12");
+            Assert.True(QB.createItem("TONER-10"));
+            Assert.True(QB.createItem("INSTALL-2"));
+            Assert.True(QB.createItem("TONER-1"));
+            Assert.True(QB.createItem("INSTALL"));
+            Assert.True(QB.createItem("INSTALL"));
+            XElement company = TestCompany.Finish();
+
+            Assert.Equal(new[] { "TONER-10", "TONER-1" }, company.Elements("ItemInventory").Select(i => TestCompany.Value(i, "Name")));
+            Assert.Equal(new[] { "INSTALL-2", "INSTALL" }, company.Elements("ItemService").Select(i => TestCompany.Value(i, "Name")));
         }
     }
 }

@@ -46,6 +46,33 @@ INSERT INTO tblCreditMemoLineItemTaxDetail VALUES (1, 1, 'NYS', 4.8, 0.04);";
         }
 
         [Fact]
+        public void CreatePO_WithoutPaymentTerm_IsDueOnItsDate()
+        {
+            TestCompany.Start(ROWS + @"
+INSERT INTO tblPO (strPONumber, strSupplierID, dtmDate, dblSubtotal) VALUES ('PO2', 'S100', '2026-11-06', 60);
+INSERT INTO tblPOLineItem VALUES (2, 'PO2', 'TONER-1', 'Toner', 1, 60, 0);");
+            Assert.True(QB.createPO("PO2", 1000));
+            Assert.True(QB.createPO("PO1", 1000));
+            XElement company = TestCompany.Finish();
+
+            XElement po = company.Elements("PurchaseOrder").First();
+            Assert.Equal("PO2", TestCompany.Value(po, "RefNumber"));
+            Assert.Equal("2026-11-06", TestCompany.Value(po, "DueDate"));
+            Assert.Null(po.Element("TermsRef"));
+        }
+
+        [Fact]
+        public void CreateCreditMemo_OlderQBFCVersion_AddsOtherChargeItemWhoseNameIsPartOfAnExistingOne()
+        {
+            TestCompany.Start(ROWS + "UPDATE tblQBItems SET sName = 'Misc Charge 2' WHERE sItemType = 'Other Charge for PO';", "lngQBFCVersion=12");
+            Assert.True(QB.createPO("PO1", 1000));
+            Assert.True(QB.createCreditMemo("CM1", 1000));
+            XElement company = TestCompany.Finish();
+
+            Assert.Contains("Misc Charge", company.Elements("ItemOtherCharge").Select(i => TestCompany.Value(i, "Name")));
+        }
+
+        [Fact]
         public void CreateCreditMemo_AddsReturnedLinesOtherChargeAndTaxLinesForTheBillToCustomer()
         {
             TestCompany.Start(ROWS);

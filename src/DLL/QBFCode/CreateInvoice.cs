@@ -79,7 +79,8 @@ namespace QuickBooksDesktop
                         {
                             if (msLine.iLineType == TransactionLineTypeEnum.TaxPlaceHolder)
                             {
-                                AddInvLinesTaxesToReqSet(msLine.lineTaxes, invoiceAdd, iLicenseId, bMultiSubtotal);
+                                if (!AddInvLinesTaxesToReqSet(msLine.lineTaxes, invoiceAdd, iLicenseId, bMultiSubtotal))
+                                    return false;
                                 continue;
                             }
 

@@ -15,6 +15,7 @@ namespace QuickBooksDesktop
 
         public static Boolean createConsolidatedInvoice(string sConsolidatedNumber, int iLicenseId)
         {
+            SqlDataReader SQLreader2 = null, SQLreader = null, SQLreaderD = null;
             try
             {
                 
@@ -36,7 +37,7 @@ namespace QuickBooksDesktop
                 string SQL = string.Format("SELECT tblInvoiceConsolidated.lngConsolidateID, tblInvoiceConsolidated.strConsolidateNumber, tblInvoiceConsolidated.memConsolidatedText, tblInvoiceConsolidated.dtmDate, tblInvoiceConsolidated.sCustomerPO, tblInvoiceConsolidatedDetail.strInvoiceNumber FROM tblInvoiceConsolidated INNER JOIN tblInvoiceConsolidatedDetail ON tblInvoiceConsolidated.lngConsolidateID = tblInvoiceConsolidatedDetail.lngConsolidateID WHERE tblInvoiceConsolidated.strConsolidateNumber = '{0}'", EscapeSql(sConsolidatedNumber));
 
 
-                SqlDataReader SQLreader2 = DB.getDataReader(DB.dbCommand4, SQL);
+                SQLreader2 = DB.getDataReader(DB.dbCommand4, SQL);
 
                 //Get Invoices Numbers
                 while (SQLreader2.Read())
@@ -60,7 +61,7 @@ namespace QuickBooksDesktop
                     lSECID = null;
                     SQL = string.Format(@"SELECT tblInvoice.*, tblPaymentTerms.sngNumDays, tblServiceTask.memWorkPerformed, strServiceTaskNumber, dtmServiceTaskEndDate, tblRequester.FirstName, tblRequester.LastName, tblTransactionTypes.strDescription AS GroupType, tblServiceTask.strLabourRateID, tblServiceTask.strTravelRateID FROM tblTransactionTypes RIGHT OUTER JOIN tblInvoice INNER JOIN tblPaymentTerms ON tblInvoice.strPaymentTerms = tblPaymentTerms.PaymentTerm ON tblTransactionTypes.lngTransactionTypeID = tblInvoice.lngTransactionTypeID LEFT OUTER JOIN tblServiceRequest INNER JOIN tblServiceTask ON tblServiceRequest.lngServiceRequestID = tblServiceTask.lngServiceRequestID LEFT OUTER JOIN tblRequester ON tblServiceRequest.lngRequesterID = tblRequester.RequesterID ON tblInvoice.strInvoiceNumber = tblServiceTask.strInvoiceNumber WHERE tblInvoice.strInvoiceNumber = '{0}'", EscapeSql(sInvNumber));
 
-                    SqlDataReader SQLreader = DB.getDataReader(DB.dbCommand4, SQL);
+                    SQLreader = DB.getDataReader(DB.dbCommand4, SQL);
                     SQLreader.Read();
                     if (SQLreader.HasRows)
                     {
@@ -136,14 +137,14 @@ namespace QuickBooksDesktop
                             sLineInfo = string.Format("(Invoice#{0} Task#{1})", sInvNumber, sServiceTaskNumber);
                         } else
                         {
-                            sLineInfo = string.Format("(Invoice#{0} Contract#{1})", sInvNumber, invoice.iSECID);
+                            sLineInfo = string.Format("(Invoice#{0} Contract#{1})", sInvNumber, lSECID ?? 0);
                         }
                        
                     }
                     else
                     {
-                        SQLreader2.Close();
-                        Program.WriteToFile(string.Format("Invoice {0} not found", invoice.sInvoiceNumber));
+                        SQLreader.Close();
+                        Program.WriteToFile(string.Format("Invoice {0} not found", sInvNumber));
                         return false;
                     }
                     SQLreader.Close();
@@ -195,7 +196,7 @@ namespace QuickBooksDesktop
                         if (DB.oAccountingPref.iAccountExportType == 0 &&  //No export 
                             invoice.sType.Equals("PB") && DB.oPref.bAllShipToTaxes && (TransactionLineTypeEnum)SQLreader2["iLineType"] == TransactionLineTypeEnum.PeriodCharge)
                         {
-                            lineItems.AddRange(DB.addPeriodInvoicebyLocation(Convert.ToInt32(SQLreader2["lngLineNumber"]), sInvNumber, lSECID.Value, dLineTotal, (Convert.ToDouble(SQLreader2["dblTax"]) > 0), iLicenseId));
+                            lineItems.AddRange(DB.addPeriodInvoicebyLocation(Convert.ToInt32(SQLreader2["lngLineNumber"]), sInvNumber, lSECID ?? 0, dLineTotal, (Convert.ToDouble(SQLreader2["dblTax"]) > 0), iLicenseId));
                             taxCollected = true;
                         } else
                         {
@@ -372,7 +373,7 @@ namespace QuickBooksDesktop
 
 
                             //Adding Line Discount
-                            SqlDataReader SQLreaderD = DB.getDataReader(DB.dbCommand2, String.Format("SELECT * FROM tblInvoiceLineItemDiscount WHERE lngLineNumber ={0}", oLineItem.iLineNumber));
+                            SQLreaderD = DB.getDataReader(DB.dbCommand2, String.Format("SELECT * FROM tblInvoiceLineItemDiscount WHERE lngLineNumber ={0}", oLineItem.iLineNumber));
                             while (SQLreaderD.Read())
                             {
                                 double Discount =Math.Round(oLineItem.dLineTotal * Convert.ToDouble(SQLreaderD["dblRate"]),2);
@@ -558,6 +559,13 @@ namespace QuickBooksDesktop
             }
             catch (Exception ex)
             {
+                foreach (SqlDataReader reader in new[] { SQLreader2, SQLreader, SQLreaderD })
+                {
+                    if (reader != null && !reader.IsClosed)
+                    {
+                        reader.Close();
+                    }
+                }
                 Program.WriteToFile(string.Format("createConsolidatedInvoice: Error {0}", ex.Message));
                 return false;
             }

@@ -10,10 +10,12 @@ namespace QuickBooksDesktop
         //connect to quickbooks desktop
         public static bool createConnection()
         {
+            bool bOpen = false;
             try
             {
                 sessionManager = new QBSessionManager();
                 sessionManager.OpenConnection("", "Miracle Service v11");
+                bOpen = true;
                 sessionManager.BeginSession(DB.oAccountingPref.sCompanyPath, ENOpenMode.omDontCare);
                 Console.WriteLine("Connected to QuickBooks");
                 Program.WriteToFile("Connected to QuickBooks");
@@ -25,6 +27,10 @@ namespace QuickBooksDesktop
             catch (Exception ex)
             {
                 Program.WriteToFile(string.Format("Error connecting to QuickBooks company file: {0}", ex.Message));
+                if (bOpen)
+                {
+                    sessionManager.CloseConnection();
+                }
                 return false;
             }
         }

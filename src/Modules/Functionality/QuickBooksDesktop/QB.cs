@@ -8,6 +8,7 @@ namespace QuickBooksDesktop
         public static bool createCreditMemo(string sNumber, int iLicenseId)
         {
             string sql = "";
+            System.Data.SqlClient.SqlDataReader cmd = null;
 
             try
             {
@@ -31,7 +32,7 @@ namespace QuickBooksDesktop
                     WHERE strCreditNumber = '{0}'",
                     sSafeNumber);
 
-                var cmd = DB.getDataReader(DB.dbCommand, sql);
+                cmd = DB.getDataReader(DB.dbCommand, sql);
                 cmd.Read();
 
                 if (cmd.HasRows == true)
@@ -203,6 +204,10 @@ namespace QuickBooksDesktop
             }
             catch (Exception ex)
             {
+                if (cmd != null && !cmd.IsClosed)
+                {
+                    cmd.Close();
+                }
                 Program.WriteToFile(string.Format("createCreditMemo: Error {0}", ex.Message));
                 return false;
             }

@@ -278,7 +278,11 @@ namespace QuickBooksDesktop
                         if (response.StatusCode >= 0)
                         {
                             if (response.Detail != null)
-                                bFound = true;
+                            {
+                                IVendorRetList vendorRetList = (IVendorRetList)response.Detail;
+                                for (int i = 0; i < vendorRetList.Count && !bFound; i++)
+                                    bFound = vendorRetList.GetAt(i).Name.GetValue().ToUpper().Equals(sValue.ToUpper());
+                            }
                         }
                     }
                 }
@@ -330,7 +334,11 @@ namespace QuickBooksDesktop
                         if (response.StatusCode >= 0)
                         {
                             if (response.Detail != null)
-                                bFound = true;
+                            {
+                                IVendorTypeRetList vendorTypeRetList = (IVendorTypeRetList)response.Detail;
+                                for (int i = 0; i < vendorTypeRetList.Count && !bFound; i++)
+                                    bFound = vendorTypeRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                            }
                         }
                     }
                 }

@@ -225,7 +225,11 @@ namespace QuickBooksDesktop
                         {
                             if (response.Detail != null)
                             {
-                                bFound = true;
+                                ICustomerRetList customerRetList = (ICustomerRetList)response.Detail;
+                                for (int i = 0; i < customerRetList.Count && !bFound; i++)
+                                {
+                                    bFound = customerRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                }
                             }
                         }
                     }
@@ -312,7 +316,11 @@ namespace QuickBooksDesktop
                         {
                             if (response.Detail != null)
                             {
-                                bFound = true;
+                                ICustomerTypeRetList customerTypeRetList = (ICustomerTypeRetList)response.Detail;
+                                for (int i = 0; i < customerTypeRetList.Count && !bFound; i++)
+                                {
+                                    bFound = customerTypeRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                }
                             }
                         }
                     }
@@ -356,7 +364,11 @@ namespace QuickBooksDesktop
                         {
                             if (response.Detail != null)
                             {
-                                bFound = true;
+                                IClassRetList classRetList = (IClassRetList)response.Detail;
+                                for (int i = 0; i < classRetList.Count && !bFound; i++)
+                                {
+                                    bFound = classRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                }
                             }
                         }
                     }
@@ -502,7 +514,11 @@ namespace QuickBooksDesktop
                         {
                             if (response.Detail != null)
                             {
-                                bFound = true;
+                                IAccountRetList accountRetList = (IAccountRetList)response.Detail;
+                                for (int i = 0; i < accountRetList.Count && !bFound; i++)
+                                {
+                                    bFound = accountRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                }
                             }
                         }
                     }
@@ -547,7 +563,11 @@ namespace QuickBooksDesktop
                         {
                             if (response.Detail != null)
                             {
-                                bFound = true;
+                                ICustomerMsgRetList customerMsgRetList = (ICustomerMsgRetList)response.Detail;
+                                for (int i = 0; i < customerMsgRetList.Count && !bFound; i++)
+                                {
+                                    bFound = customerMsgRetList.GetAt(i).Name.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                }
                             }
                         }
                     }

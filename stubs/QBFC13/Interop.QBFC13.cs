@@ -277,6 +277,20 @@ namespace Interop.QBFC13
     public interface IItemOtherChargeRetList : IQBBase { int Count { get; } IItemOtherChargeRet GetAt(int index); }
     public interface IItemDiscountRet : IQBBase { IQBStringType FullName { get; } }
     public interface IItemDiscountRetList : IQBBase { int Count { get; } IItemDiscountRet GetAt(int index); }
+    public interface ICustomerRet : IQBBase { IQBStringType FullName { get; } }
+    public interface ICustomerRetList : IQBBase { int Count { get; } ICustomerRet GetAt(int index); }
+    public interface ICustomerTypeRet : IQBBase { IQBStringType FullName { get; } }
+    public interface ICustomerTypeRetList : IQBBase { int Count { get; } ICustomerTypeRet GetAt(int index); }
+    public interface IClassRet : IQBBase { IQBStringType FullName { get; } }
+    public interface IClassRetList : IQBBase { int Count { get; } IClassRet GetAt(int index); }
+    public interface IAccountRet : IQBBase { IQBStringType FullName { get; } }
+    public interface IAccountRetList : IQBBase { int Count { get; } IAccountRet GetAt(int index); }
+    public interface ICustomerMsgRet : IQBBase { IQBStringType Name { get; } }
+    public interface ICustomerMsgRetList : IQBBase { int Count { get; } ICustomerMsgRet GetAt(int index); }
+    public interface IVendorRet : IQBBase { IQBStringType Name { get; } }
+    public interface IVendorRetList : IQBBase { int Count { get; } IVendorRet GetAt(int index); }
+    public interface IVendorTypeRet : IQBBase { IQBStringType FullName { get; } }
+    public interface IVendorTypeRetList : IQBBase { int Count { get; } IVendorTypeRet GetAt(int index); }
     public interface ISalesRepRet : IQBBase { IQBBaseRef SalesRepEntityRef { get; } }
     public interface ISalesRepRetList : IQBBase { int Count { get; } ISalesRepRet GetAt(int index); }
     public interface IInventorySiteRet : IQBBase { IQBStringType Name { get; } IQBBaseRef ParentSiteRef { get; } }

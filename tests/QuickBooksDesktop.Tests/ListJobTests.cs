@@ -128,9 +128,11 @@ INSERT INTO tblInventoryStockProf VALUES ('TONER-1', 'MAIN', 5), ('INSTALL', 'MA
         }
 
         [Fact]
-        public void CreateItem_OlderQBFCVersion_AddsItemsWhoseNamesArePartOfExistingOnes()
+        public void OlderQBFCVersion_AddsItemsAndCustomersWhoseNamesArePartOfExistingOnes()
         {
-            TestCompany.Start(SUPPLIERS_AND_ITEMS, "lngQBFCVersion=12");
+            TestCompany.Start(SUPPLIERS_AND_ITEMS + CUSTOMERS + "INSERT INTO tblCustomers (CustomerID, CompanyName, TaxGroupID) VALUES ('C10', 'Gamma Inc', 1);", "lngQBFCVersion=12");
+            Assert.True(QB.createCustomer("C100", null));
+            Assert.True(QB.createCustomer("C10", null));
             Assert.True(QB.createItem("TONER-10"));
             Assert.True(QB.createItem("INSTALL-2"));
             Assert.True(QB.createItem("TONER-1"));
@@ -140,6 +142,7 @@ INSERT INTO tblInventoryStockProf VALUES ('TONER-1', 'MAIN', 5), ('INSTALL', 'MA
 
             Assert.Equal(new[] { "TONER-10", "TONER-1" }, company.Elements("ItemInventory").Select(i => TestCompany.Value(i, "Name")));
             Assert.Equal(new[] { "INSTALL-2", "INSTALL" }, company.Elements("ItemService").Select(i => TestCompany.Value(i, "Name")));
+            Assert.Equal(new[] { "C100", "C10" }, company.Elements("Customer").Select(c => TestCompany.Value(c, "Name")));
         }
     }
 }

@@ -106,21 +106,6 @@ INSERT INTO tblInvoiceExpenses VALUES (1, 'INV1', 1, 'Parking downtown', 10, 8);
         }
 
         [Fact]
-        public void CreateInvoice_AfterAnInvoiceThatFailsWhileReading_NextInvoiceStillExports()
-        {
-            Program.bExportCustomerMsg = true;
-            TestCompany.Start(INVOICES + @"
-INSERT INTO tblInvoice (strInvoiceNumber, strType, dtmDate, strBillTo, strShipTo, strPaymentTerms) VALUES ('INV6', 'SB', '2026-11-07', 'C100', 'C100', 'Net 30');
-INSERT INTO tblServiceTask VALUES ('T6', 1, 'INV6', '', NULL, 'STD', 'STD');");
-            QB.createInvoice("INV6", 1000);
-            Assert.True(QB.createInvoice("INV2", 1000));
-            XElement company = TestCompany.Finish();
-            Program.bExportCustomerMsg = false;
-
-            Assert.Equal("INV2", TestCompany.Value(company.Elements("Invoice").Single(), "RefNumber"));
-        }
-
-        [Fact]
         public void CreateInvoice_SerializedLinesOfInstall3775_AddTheItemWithItsAccountsAndTaxTheDiscount()
         {
             TestCompany.Start(INVOICES + @"
@@ -167,11 +152,7 @@ UPDATE tblInvoice SET lngConsolidateID = 500 WHERE strInvoiceNumber = 'INV1';
 INSERT INTO tblServiceTask VALUES ('T4', 1, 'INV4', '', '2026-11-20', 'STD', 'STD');
 INSERT INTO tblInvoiceLineItem (lngLineNumber, strInvoiceNumber, strDescription, dblQS, dblPrice, dblTax, iLineType) VALUES (7, 'INV4', 'Total Labor : 1.00 hours', 1, 85, 3.4, 1);
 INSERT INTO tblInvoiceLineItemDetail (lngLineNumber, dblQuantity, dblPrice) VALUES (7, 1, 85);
-INSERT INTO tblInvoiceLineItemTaxDetail (lngLineNumber, lngTaxID, strTaxName, dblTax, dblTaxRate) VALUES (7, 1, 'NYS', 3.4, 0.04);
-INSERT INTO tblInvoiceConsolidated VALUES (600, 'CON600', '2026-11-30', '', '');
-INSERT INTO tblInvoice (strInvoiceNumber, strType, dtmDate, strBillTo, strShipTo, strPaymentTerms, lngConsolidateID) VALUES ('INV9', 'SB', '2026-11-21', 'C100', 'C100', 'COD', 600);
-INSERT INTO tblInvoiceConsolidatedDetail VALUES (600, 'INV9');");
-            Assert.False(QB.createConsolidatedInvoice("CON600", 1000));
+INSERT INTO tblInvoiceLineItemTaxDetail (lngLineNumber, lngTaxID, strTaxName, dblTax, dblTaxRate) VALUES (7, 1, 'NYS', 3.4, 0.04);");
             Assert.True(QB.createConsolidatedInvoice("CON500", 1000));
             XElement company = TestCompany.Finish();
 

@@ -45,8 +45,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 IItemServiceRetList itemRetList = (IItemServiceRetList)response.Detail;
-                                for (int i = 0; i < itemRetList.Count && !bFound; i++)
-                                    bFound = itemRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                bFound = IsNameAnswered(itemRetList.Count, i => itemRetList.GetAt(i).FullName, sValue);
                             }
                         }
                     }
@@ -99,8 +98,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 IItemNonInventoryRetList itemRetList = (IItemNonInventoryRetList)response.Detail;
-                                for (int i = 0; i < itemRetList.Count && !bFound; i++)
-                                    bFound = itemRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                bFound = IsNameAnswered(itemRetList.Count, i => itemRetList.GetAt(i).FullName, sValue);
                             }
                         }
                     }
@@ -153,8 +151,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 IItemInventoryRetList itemRetList = (IItemInventoryRetList)response.Detail;
-                                for (int i = 0; i < itemRetList.Count && !bFound; i++)
-                                    bFound = itemRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                bFound = IsNameAnswered(itemRetList.Count, i => itemRetList.GetAt(i).FullName, sValue);
                             }
                         }
                     }
@@ -280,8 +277,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 IVendorRetList vendorRetList = (IVendorRetList)response.Detail;
-                                for (int i = 0; i < vendorRetList.Count && !bFound; i++)
-                                    bFound = vendorRetList.GetAt(i).Name.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                bFound = IsNameAnswered(vendorRetList.Count, i => vendorRetList.GetAt(i).Name, sValue);
                             }
                         }
                     }
@@ -336,8 +332,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 IVendorTypeRetList vendorTypeRetList = (IVendorTypeRetList)response.Detail;
-                                for (int i = 0; i < vendorTypeRetList.Count && !bFound; i++)
-                                    bFound = vendorTypeRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
+                                bFound = IsNameAnswered(vendorTypeRetList.Count, i => vendorTypeRetList.GetAt(i).FullName, sValue);
                             }
                         }
                     }
@@ -357,6 +352,17 @@ namespace QuickBooksDesktop
         #endregion
 
         #region Utility
+
+        // true when one of the names a query answered is sValue: a name filter also answers longer names that hold it
+        static bool IsNameAnswered(int iCount, Func<int, IQBStringType> getName, string sValue)
+        {
+            for (int i = 0; i < iCount; i++)
+            {
+                if (getName(i).GetValue().ToUpper().Equals(sValue.ToUpper()))
+                    return true;
+            }
+            return false;
+        }
 
         static bool CheckQueryInventoryItem(MSItem item)
         {

@@ -226,10 +226,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 ICustomerRetList customerRetList = (ICustomerRetList)response.Detail;
-                                for (int i = 0; i < customerRetList.Count && !bFound; i++)
-                                {
-                                    bFound = customerRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
-                                }
+                                bFound = IsNameAnswered(customerRetList.Count, i => customerRetList.GetAt(i).FullName, sValue);
                             }
                         }
                     }
@@ -317,10 +314,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 ICustomerTypeRetList customerTypeRetList = (ICustomerTypeRetList)response.Detail;
-                                for (int i = 0; i < customerTypeRetList.Count && !bFound; i++)
-                                {
-                                    bFound = customerTypeRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
-                                }
+                                bFound = IsNameAnswered(customerTypeRetList.Count, i => customerTypeRetList.GetAt(i).FullName, sValue);
                             }
                         }
                     }
@@ -365,10 +359,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 IClassRetList classRetList = (IClassRetList)response.Detail;
-                                for (int i = 0; i < classRetList.Count && !bFound; i++)
-                                {
-                                    bFound = classRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
-                                }
+                                bFound = IsNameAnswered(classRetList.Count, i => classRetList.GetAt(i).FullName, sValue);
                             }
                         }
                     }
@@ -515,10 +506,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 IAccountRetList accountRetList = (IAccountRetList)response.Detail;
-                                for (int i = 0; i < accountRetList.Count && !bFound; i++)
-                                {
-                                    bFound = accountRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
-                                }
+                                bFound = IsNameAnswered(accountRetList.Count, i => accountRetList.GetAt(i).FullName, sValue);
                             }
                         }
                     }
@@ -564,10 +552,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 ICustomerMsgRetList customerMsgRetList = (ICustomerMsgRetList)response.Detail;
-                                for (int i = 0; i < customerMsgRetList.Count && !bFound; i++)
-                                {
-                                    bFound = customerMsgRetList.GetAt(i).Name.GetValue().ToUpper().Equals(sValue.ToUpper());
-                                }
+                                bFound = IsNameAnswered(customerMsgRetList.Count, i => customerMsgRetList.GetAt(i).Name, sValue);
                             }
                         }
                     }
@@ -612,10 +597,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 IItemOtherChargeRetList itemRetList = (IItemOtherChargeRetList)response.Detail;
-                                for (int i = 0; i < itemRetList.Count && !bFound; i++)
-                                {
-                                    bFound = itemRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
-                                }
+                                bFound = IsNameAnswered(itemRetList.Count, i => itemRetList.GetAt(i).FullName, sValue);
                             }
                         }
                     }
@@ -660,10 +642,7 @@ namespace QuickBooksDesktop
                             if (response.Detail != null)
                             {
                                 IItemDiscountRetList itemRetList = (IItemDiscountRetList)response.Detail;
-                                for (int i = 0; i < itemRetList.Count && !bFound; i++)
-                                {
-                                    bFound = itemRetList.GetAt(i).FullName.GetValue().ToUpper().Equals(sValue.ToUpper());
-                                }
+                                bFound = IsNameAnswered(itemRetList.Count, i => itemRetList.GetAt(i).FullName, sValue);
                             }
                         }
                     }

@@ -97,7 +97,7 @@ namespace QuickBooksDesktop
             return DB.getDataField(cmd, sqlText);
         }
 
-        public static String getDataField2(String sqlText)
+        public static String getDataFieldOnNewCommand(String sqlText)
         {
             string sValue = "";
 
@@ -124,7 +124,7 @@ namespace QuickBooksDesktop
             }
         }
 
-        private static String getDataField2(String sqlText, params SqlParameter[] parameters)
+        private static String getDataFieldOnNewCommand(String sqlText, params SqlParameter[] parameters)
         {
             return DB.getDataField(new SqlCommand("", dbConn), sqlText, parameters);
         }
@@ -396,12 +396,12 @@ namespace QuickBooksDesktop
 
         public static string getQBItem(string sValue)
         {
-            return DB.getDataField2("SELECT sName FROM tblQBItems WHERE sItemType =@sItemType", getParameter("@sItemType", sValue));
+            return DB.getDataFieldOnNewCommand("SELECT sName FROM tblQBItems WHERE sItemType =@sItemType", getParameter("@sItemType", sValue));
         }
 
         public static string getQBItemDesc(string sValue)
         {
-            return DB.getDataField2("SELECT sDesc FROM tblQBItems WHERE sItemType =@sItemType", getParameter("@sItemType", sValue));
+            return DB.getDataFieldOnNewCommand("SELECT sDesc FROM tblQBItems WHERE sItemType =@sItemType", getParameter("@sItemType", sValue));
         }
 
         public static void updateExportFlag(string sType, string sIdentifier)
@@ -554,9 +554,9 @@ namespace QuickBooksDesktop
 
                 string sItem = DB.getQBItem(QB.ITEM_PB);
                 string sDescription = DB.getQBItemDesc(QB.ITEM_PB);
-                string sdMSC = DB.getDataField2(string.Format("SELECT tblContract.strDescription FROM tblContract INNER JOIN tblServiceEquipmentContract ON tblContract.strContractID = tblServiceEquipmentContract.strContractID WHERE(tblServiceEquipmentContract.lngSECID = {0})", msInvoice.iSECID));
+                string sContractDescription = DB.getDataFieldOnNewCommand(string.Format("SELECT tblContract.strDescription FROM tblContract INNER JOIN tblServiceEquipmentContract ON tblContract.strContractID = tblServiceEquipmentContract.strContractID WHERE(tblServiceEquipmentContract.lngSECID = {0})", msInvoice.iSECID));
 
-                if (!(sdMSC.ToUpper().Contains("SUPPLIES")))
+                if (!(sContractDescription.ToUpper().Contains("SUPPLIES")))
                 {
                     MSInvoiceLineItem inv = new MSInvoiceLineItem();
                     inv.sItem = sItem;
@@ -648,7 +648,7 @@ namespace QuickBooksDesktop
 
                     if (!bTaxGenerated)
                     {
-                        inv.lineTaxes = DB.addLineTax4(msInvoice.sInvoiceNumber);
+                        inv.lineTaxes = DB.addLineTaxForInvoice(msInvoice.sInvoiceNumber);
                         bTaxGenerated = true;
                     }
 
@@ -773,11 +773,11 @@ namespace QuickBooksDesktop
 
                     invLines.Add(inv);
 
-                    MSInvoiceLineItem inv2 = new MSInvoiceLineItem();
-                    inv2.iLineType = TransactionLineTypeEnum.TaxPlaceHolder;
-                    inv2.lineTaxes = DB.addLineTax2(line.sTaxCode, line.lTaxID, line.dTax, line.dTaxRate);
+                    MSInvoiceLineItem invTaxPlaceHolder = new MSInvoiceLineItem();
+                    invTaxPlaceHolder.iLineType = TransactionLineTypeEnum.TaxPlaceHolder;
+                    invTaxPlaceHolder.lineTaxes = DB.addLineTaxFromValues(line.sTaxCode, line.lTaxID, line.dTax, line.dTaxRate);
 
-                    invLines.Add(inv2);
+                    invLines.Add(invTaxPlaceHolder);
                 }
 
                 dr.Close();
@@ -880,12 +880,12 @@ namespace QuickBooksDesktop
 
                     if (isTaxable)
                     {
-                        MSInvoiceLineItem line2 = new MSInvoiceLineItem();
-                        line2.iLineType = TransactionLineTypeEnum.TaxPlaceHolder;   // need to deal with the line taxes that aren't invoice level, hard-code the line # and service equipment
+                        MSInvoiceLineItem invTaxPlaceHolder = new MSInvoiceLineItem();
+                        invTaxPlaceHolder.iLineType = TransactionLineTypeEnum.TaxPlaceHolder;   // need to deal with the line taxes that aren't invoice level, hard-code the line # and service equipment
 
-                        line2.lineTaxes = DB.addLineTax3((int)dr["LineNumber"], dr["SEList"].ToString());
+                        invTaxPlaceHolder.lineTaxes = DB.addLineTaxForSEList((int)dr["LineNumber"], dr["SEList"].ToString());
 
-                        invLines.Add(line2);
+                        invLines.Add(invTaxPlaceHolder);
                     }
                 }
 
@@ -1224,7 +1224,7 @@ namespace QuickBooksDesktop
             }
         }
 
-        public static List<MSTaxLine> addLineTax2(string sTaxName, int iTaxID, double dTax, double dTaxRate)
+        public static List<MSTaxLine> addLineTaxFromValues(string sTaxName, int iTaxID, double dTax, double dTaxRate)
         {
             try
             {
@@ -1247,7 +1247,7 @@ namespace QuickBooksDesktop
             }
         }
 
-        public static List<MSTaxLine> addLineTax3(int lLineNumber, string seList)
+        public static List<MSTaxLine> addLineTaxForSEList(int lLineNumber, string seList)
         {
             try
             {
@@ -1282,7 +1282,7 @@ namespace QuickBooksDesktop
             }
         }
 
-        public static List<MSTaxLine> addLineTax4(string sInvoiceNumber)
+        public static List<MSTaxLine> addLineTaxForInvoice(string sInvoiceNumber)
         {
             try
             {

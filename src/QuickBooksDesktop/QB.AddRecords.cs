@@ -385,7 +385,7 @@ namespace QuickBooksDesktop
             }
         }
 
-        private static bool AddOtherChargeItemFor(string sValue, string sDesc, string sAccount, bool isTaxable)
+        private static bool AddOtherChargeItem(string sValue, string sDesc, string sAccount, bool isTaxable)
         {
             try
             {
@@ -597,19 +597,19 @@ namespace QuickBooksDesktop
 
                 oJEAdd.TxnDate.SetValue(dtmInvoice);
                 oJEAdd.RefNumber.SetValue(invoiceNumber);
-                IORJournalLine oJournalLine1 = oJEAdd.ORJournalLineList.Append();
-                oJournalLine1.JournalCreditLine.AccountRef.FullName.SetValue(accountRef);
-                oJournalLine1.JournalCreditLine.Amount.SetValue(line.dCost);
-                oJournalLine1.JournalCreditLine.Memo.SetValue(line.sDescription);
-                oJournalLine1.JournalCreditLine.EntityRef.FullName.SetValue(itemEntityRef);
+                IORJournalLine oCreditLine = oJEAdd.ORJournalLineList.Append();
+                oCreditLine.JournalCreditLine.AccountRef.FullName.SetValue(accountRef);
+                oCreditLine.JournalCreditLine.Amount.SetValue(line.dCost);
+                oCreditLine.JournalCreditLine.Memo.SetValue(line.sDescription);
+                oCreditLine.JournalCreditLine.EntityRef.FullName.SetValue(itemEntityRef);
 
                 oJEAdd.TxnDate.SetValue(dtmInvoice);
                 oJEAdd.RefNumber.SetValue(invoiceNumber);
-                IORJournalLine oJournalLine2 = oJEAdd.ORJournalLineList.Append();
-                oJournalLine2.JournalDebitLine.AccountRef.FullName.SetValue(line.sAccountExpense);
-                oJournalLine2.JournalDebitLine.Amount.SetValue(line.dCost);
-                oJournalLine2.JournalDebitLine.Memo.SetValue(line.sDescription);
-                oJournalLine2.JournalDebitLine.EntityRef.FullName.SetValue(customerID);
+                IORJournalLine oDebitLine = oJEAdd.ORJournalLineList.Append();
+                oDebitLine.JournalDebitLine.AccountRef.FullName.SetValue(line.sAccountExpense);
+                oDebitLine.JournalDebitLine.Amount.SetValue(line.dCost);
+                oDebitLine.JournalDebitLine.Memo.SetValue(line.sDescription);
+                oDebitLine.JournalDebitLine.EntityRef.FullName.SetValue(customerID);
 
                 IMsgSetResponse oResponseMsgSet = sessionManager.DoRequests(requestMsgSet);
                 if (oResponseMsgSet != null)

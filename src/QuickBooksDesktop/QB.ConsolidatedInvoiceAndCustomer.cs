@@ -159,7 +159,7 @@ namespace QuickBooksDesktop
                         case 1: //Contract type 
                             if (invoice.iSECID != 0)
                             {
-                                invoice.sIdentifier = DB.getDataField2(string.Format("SELECT strContractID FROM tblServiceEquipmentContract WHERE lngSECID={0}", invoice.iSECID));
+                                invoice.sIdentifier = DB.getDataFieldOnNewCommand(string.Format("SELECT strContractID FROM tblServiceEquipmentContract WHERE lngSECID={0}", invoice.iSECID));
                                 invoice.sAccntRev = "CR";
                                 invoice.sAccntExpRev = "CER";
                             }
@@ -167,7 +167,7 @@ namespace QuickBooksDesktop
                         case 2: //Location type
                             if (invoice.iSEID != 0)
                             {
-                                invoice.sIdentifier = DB.getDataField2(string.Format(@"SELECT tblMCMN.strModelClass + ' ' +  tblMCMN.strModelNumber as MCMN FROM tblMCMN INNER JOIN tblServiceEquipment ON tblMCMN.lngMCMNID = tblServiceEquipment.lngMCMNID WHERE (tblServiceEquipment.lngSEID = {0})", invoice.iSEID));
+                                invoice.sIdentifier = DB.getDataFieldOnNewCommand(string.Format(@"SELECT tblMCMN.strModelClass + ' ' +  tblMCMN.strModelNumber as MCMN FROM tblMCMN INNER JOIN tblServiceEquipment ON tblMCMN.lngMCMNID = tblServiceEquipment.lngMCMNID WHERE (tblServiceEquipment.lngSEID = {0})", invoice.iSEID));
                             }
                             invoice.sAccntRev = "MR";
                             invoice.sAccntExpRev = "MER";
@@ -185,7 +185,7 @@ namespace QuickBooksDesktop
                     SQLreader2 = DB.getDataReader(DB.dbCommand, SQL);
                     while (SQLreader2.Read())
                     {
-                        double dLineTotal = Convert.ToDouble(DB.getDataField2(string.Format("SELECT COALESCE(SUM(dblQuantity*dblPrice),0) AS QS FROM tblInvoiceLineItemDetail WHERE (lngLineNumber = {0})", Convert.ToInt32(SQLreader2["lngLineNumber"]))));
+                        double dLineTotal = Convert.ToDouble(DB.getDataFieldOnNewCommand(string.Format("SELECT COALESCE(SUM(dblQuantity*dblPrice),0) AS QS FROM tblInvoiceLineItemDetail WHERE (lngLineNumber = {0})", Convert.ToInt32(SQLreader2["lngLineNumber"]))));
                        
                         if (DB.oAccountingPref.iAccountExportType == 2 &&  //if location export and PB and Per Meter Charge
                             invoice.sType.Equals("PB") && SQLreader2["strDescription"].ToString().Contains("Period Charge"))
@@ -376,15 +376,15 @@ namespace QuickBooksDesktop
                             SQLreaderD = DB.getDataReader(DB.dbCommand2, String.Format("SELECT * FROM tblInvoiceLineItemDiscount WHERE lngLineNumber ={0}", oLineItem.iLineNumber));
                             while (SQLreaderD.Read())
                             {
-                                double Discount =Math.Round(oLineItem.dLineTotal * Convert.ToDouble(SQLreaderD["dblRate"]),2);
-                                if(Discount > 0 )
+                                double dDiscount =Math.Round(oLineItem.dLineTotal * Convert.ToDouble(SQLreaderD["dblRate"]),2);
+                                if(dDiscount > 0 )
                                 {                        
                                     MSInvoiceLineItem oLineDiscount = new MSInvoiceLineItem();
 
                                     oLineDiscount.sItem = DB.getQBItem(ITEM_DISC_INV);
                                     oLineDiscount.sNewItemDescription = DB.getQBItemDesc(ITEM_DISC_INV);
                                     oLineDiscount.sDescription = SQLreaderD["strDescription"].ToString();
-                                    oLineDiscount.dLineTotal = - Discount;
+                                    oLineDiscount.dLineTotal = - dDiscount;
                                     oLineDiscount.sAccountExpense = DB.getAccount("N", "Expense", "");
                                     oLineDiscount.iAccountType = ACC_EXP;
                                     oLineDiscount.iLineType = TransactionLineTypeEnum.Discount;
@@ -488,8 +488,8 @@ namespace QuickBooksDesktop
                     {
                         bool isLineTaxable = false;
                         MSInvoiceLineItem oLineItem = new MSInvoiceLineItem();
-                        oLineItem.sItem = DB.getDataField2(string.Format("SELECT strName FROM tblExpenseTypes WHERE lngExpenseTypeID={0}", SQLreader2["lngExpenseTypeID"]));
-                        oLineItem.sNewItemDescription = DB.getDataField2(string.Format("SELECT strDescription FROM tblExpenseTypes WHERE lngExpenseTypeID={0}", SQLreader2["lngExpenseTypeID"]));
+                        oLineItem.sItem = DB.getDataFieldOnNewCommand(string.Format("SELECT strName FROM tblExpenseTypes WHERE lngExpenseTypeID={0}", SQLreader2["lngExpenseTypeID"]));
+                        oLineItem.sNewItemDescription = DB.getDataFieldOnNewCommand(string.Format("SELECT strDescription FROM tblExpenseTypes WHERE lngExpenseTypeID={0}", SQLreader2["lngExpenseTypeID"]));
                         oLineItem.sDescription = string.Format("{0} {1}", SQLreader2["strDescription"].ToString(), sLineInfo);
                         oLineItem.dLineTotal = Convert.ToDouble(SQLreader2["dblPrice"]);
                         oLineItem.sAccountRevenue = DB.getAccount(invoice.sAccntExpRev, SQLreader2["lngExpenseTypeID"].ToString(), invoice.sIdentifier);

@@ -8,7 +8,7 @@ namespace QuickBooksDesktop
         public static bool createCreditMemo(string sNumber, int iLicenseId)
         {
             string sql = "";
-            System.Data.SqlClient.SqlDataReader cmd = null;
+            System.Data.SqlClient.SqlDataReader reader = null;
 
             try
             {
@@ -32,67 +32,67 @@ namespace QuickBooksDesktop
                     WHERE strCreditNumber = '{0}'",
                     sSafeNumber);
 
-                cmd = DB.getDataReader(DB.dbCommand, sql);
-                cmd.Read();
+                reader = DB.getDataReader(DB.dbCommand, sql);
+                reader.Read();
 
-                if (cmd.HasRows == true)
+                if (reader.HasRows == true)
                 {
                     creditMemo.sCreditNumber = sNumber;
                     creditMemo.sAccountsReceivable = DB.getAccount("N", "Accounts Receivable", "");
-                    creditMemo.dtmDate = Convert.ToDateTime(cmd["dtmDate"]);
-                    creditMemo.sPONumber = cmd["strCustomerPO"].ToString();
-                    creditMemo.sComments = cmd["memComments"].ToString();
-                    creditMemo.sSalesman = cmd["Salesman"].ToString();
-                    creditMemo.sWarehouseID = cmd["WarehouseID"].ToString();
-                    creditMemo.sWarehouseName = cmd["WarehouseName"].ToString();
+                    creditMemo.dtmDate = Convert.ToDateTime(reader["dtmDate"]);
+                    creditMemo.sPONumber = reader["strCustomerPO"].ToString();
+                    creditMemo.sComments = reader["memComments"].ToString();
+                    creditMemo.sSalesman = reader["Salesman"].ToString();
+                    creditMemo.sWarehouseID = reader["WarehouseID"].ToString();
+                    creditMemo.sWarehouseName = reader["WarehouseName"].ToString();
 
                     MSCustomer custBillTo = new MSCustomer();
-                    custBillTo.sCustomerId = cmd["BCustomerID"].ToString();
-                    custBillTo.sCompanyName = cmd["BCompanyName"].ToString();
-                    custBillTo.sAddress1 = cmd["BAddress1"].ToString();
-                    custBillTo.sAddress2 = cmd["BAddress2"].ToString();
-                    custBillTo.sCity = cmd["BCity"].ToString();
-                    custBillTo.sZipCode = cmd["BZipCode"].ToString();
-                    custBillTo.sState = cmd["BState"].ToString();
-                    custBillTo.sCountry = cmd["BCountry"].ToString();
-                    custBillTo.sAttention = cmd["BAttention"].ToString();
+                    custBillTo.sCustomerId = reader["BCustomerID"].ToString();
+                    custBillTo.sCompanyName = reader["BCompanyName"].ToString();
+                    custBillTo.sAddress1 = reader["BAddress1"].ToString();
+                    custBillTo.sAddress2 = reader["BAddress2"].ToString();
+                    custBillTo.sCity = reader["BCity"].ToString();
+                    custBillTo.sZipCode = reader["BZipCode"].ToString();
+                    custBillTo.sState = reader["BState"].ToString();
+                    custBillTo.sCountry = reader["BCountry"].ToString();
+                    custBillTo.sAttention = reader["BAttention"].ToString();
                     custBillTo.sSearchBy = DB.oAccountingPref.bByCompanyName ? 
-                        cmd["BCompanyName"].ToString() : cmd["BCustomerID"].ToString();
+                        reader["BCompanyName"].ToString() : reader["BCustomerID"].ToString();
 
                     creditMemo.CustomerBillTo = custBillTo;
 
                     MSCustomer custShipTo = new MSCustomer();
-                    custShipTo.sCustomerId = cmd["CustomerID"].ToString();
-                    custShipTo.sCompanyName = cmd["CompanyName"].ToString();
-                    custShipTo.sAddress1 = cmd["Address1"].ToString();
-                    custShipTo.sAddress2 = cmd["Address2"].ToString();
-                    custShipTo.sCity = cmd["City"].ToString();
-                    custShipTo.sZipCode = cmd["ZipCode"].ToString();
-                    custShipTo.sState = cmd["State"].ToString();
-                    custShipTo.sCountry = cmd["Country"].ToString();
+                    custShipTo.sCustomerId = reader["CustomerID"].ToString();
+                    custShipTo.sCompanyName = reader["CompanyName"].ToString();
+                    custShipTo.sAddress1 = reader["Address1"].ToString();
+                    custShipTo.sAddress2 = reader["Address2"].ToString();
+                    custShipTo.sCity = reader["City"].ToString();
+                    custShipTo.sZipCode = reader["ZipCode"].ToString();
+                    custShipTo.sState = reader["State"].ToString();
+                    custShipTo.sCountry = reader["Country"].ToString();
                     custShipTo.sSearchBy = DB.oAccountingPref.bByCompanyName ?
-                        cmd["CompanyName"].ToString() : cmd["CustomerID"].ToString();
+                        reader["CompanyName"].ToString() : reader["CustomerID"].ToString();
 
                     creditMemo.CustomerShipTo = custShipTo;
 
                 }
-                cmd.Close();
+                reader.Close();
 
                 List<MSTaxLine> lineTaxes = new List<MSTaxLine>();
                 
                 sql = string.Format("SELECT * FROM tblCreditMemoLineItem WHERE strCreditNumber ='{0}' AND dblQtyReturned > 0 AND ysnOC=0",
                         sSafeNumber);
-                cmd = DB.getDataReader(DB.dbCommand, sql);
-                while (cmd.Read())
+                reader = DB.getDataReader(DB.dbCommand, sql);
+                while (reader.Read())
                 {
                     MSCreditLineItem lineItem = new MSCreditLineItem();
-                    lineItem.iLineNumber = Convert.ToInt32(cmd["lngLineNumber"]);
-                    lineItem.dQS = Convert.ToDouble(cmd["dblQtyReturned"]);
-                    lineItem.sItem = cmd["strItemNumber"].ToString();
-                    lineItem.sDescription = string.IsNullOrEmpty(cmd["strDescription"].ToString()) ? 
-                        "No Description" : cmd["strDescription"].ToString();
-                    lineItem.dTax = Convert.ToDouble(cmd["dblTax"]);
-                    lineItem.dPrice = Convert.ToDouble(cmd["dblPrice"]);
+                    lineItem.iLineNumber = Convert.ToInt32(reader["lngLineNumber"]);
+                    lineItem.dQS = Convert.ToDouble(reader["dblQtyReturned"]);
+                    lineItem.sItem = reader["strItemNumber"].ToString();
+                    lineItem.sDescription = string.IsNullOrEmpty(reader["strDescription"].ToString()) ? 
+                        "No Description" : reader["strDescription"].ToString();
+                    lineItem.dTax = Convert.ToDouble(reader["dblTax"]);
+                    lineItem.dPrice = Convert.ToDouble(reader["dblPrice"]);
                     lineItem.dLineTotal = lineItem.dQS * lineItem.dPrice;
 
                     if (DB.oAccountingPref.bItemWarehouse)
@@ -135,20 +135,20 @@ namespace QuickBooksDesktop
                     lineItems.Add(lineItem);
                 }
 
-                cmd.Close();
+                reader.Close();
 
                 sql = string.Format(
                     "SELECT * FROM tblCreditMemoLineItem WHERE strCreditNumber ='{0}' AND dblQtyReturned > 0 AND ysnOC<>0",
                     sSafeNumber);
-                cmd = DB.getDataReader(DB.dbCommand, sql);
-                while (cmd.Read())
+                reader = DB.getDataReader(DB.dbCommand, sql);
+                while (reader.Read())
                 {
                     bool bOvcTaxed;
                     MSCreditLineItem lineItem = new MSCreditLineItem();
-                    lineItem.iLineNumber = Convert.ToInt32(cmd["lngLineNumber"]);
+                    lineItem.iLineNumber = Convert.ToInt32(reader["lngLineNumber"]);
                     lineItem.sItem = DB.getQBItem(ITEM_OC);
-                    lineItem.sDescription = cmd["strDescription"].ToString();
-                    lineItem.dLineTotal = Convert.ToDouble(cmd["dblPrice"]);
+                    lineItem.sDescription = reader["strDescription"].ToString();
+                    lineItem.dLineTotal = Convert.ToDouble(reader["dblPrice"]);
                     lineItem.sAccountRevenue  =DB.getAccount("N", "Other Revenue", "");
                     lineItem.iLineType = TransactionLineTypeEnum.OtherCharge;
                     lineItem.dPrice = -lineItem.dLineTotal;
@@ -161,7 +161,7 @@ namespace QuickBooksDesktop
                     else
                     {
 
-                        bOvcTaxed = Convert.ToDouble(cmd["dblTax"]) > 0;
+                        bOvcTaxed = Convert.ToDouble(reader["dblTax"]) > 0;
 
                         if (bOvcTaxed)
                         {
@@ -185,7 +185,7 @@ namespace QuickBooksDesktop
 
                     lineItems.Add(lineItem);
                 }
-                cmd.Close();
+                reader.Close();
                 creditMemo.lineItems = lineItems;
                 creditMemo.lineTaxes = DB.copyCreditMemoLineTaxes(creditMemo);
 
@@ -204,9 +204,9 @@ namespace QuickBooksDesktop
             }
             catch (Exception ex)
             {
-                if (cmd != null && !cmd.IsClosed)
+                if (reader != null && !reader.IsClosed)
                 {
-                    cmd.Close();
+                    reader.Close();
                 }
                 Program.WriteToFile(string.Format("createCreditMemo: Error {0}", ex.Message));
                 return false;

@@ -101,7 +101,7 @@ namespace QuickBooksDesktop
 
                     if (!QuerySalesPersonWithName(msCreditMemo.sSalesman, sSalesPerson))
                     {
-                        bExec = AddSalesperson2(msCreditMemo.sSalesman, sSalesPerson);
+                        bExec = AddSalesperson(msCreditMemo.sSalesman, sSalesPerson);
                     }
 
                     if (bExec)

@@ -19,8 +19,8 @@ namespace QuickBooksDesktop
                 bool bCalculateTax = false;
                 bool bLocationTaxExported = false;
 
-                String sQuerry;
-                sQuerry = String.Format(@"SELECT tblInvoice.*, tblPaymentTerms.sngNumDays, 
+                String sQuery;
+                sQuery = String.Format(@"SELECT tblInvoice.*, tblPaymentTerms.sngNumDays, 
                                 tblServiceTask.memWorkPerformed, strServiceTaskNumber, dtmServiceTaskEndDate, 
                                 tblRequester.FirstName, tblRequester.LastName, 
                                 tblTransactionTypes.strDescription AS GroupType, 
@@ -31,7 +31,7 @@ namespace QuickBooksDesktop
                                 LEFT OUTER JOIN tblRequester ON tblServiceRequest.lngRequesterID = tblRequester.RequesterID ON tblInvoice.strInvoiceNumber = tblServiceTask.strInvoiceNumber
                                 WHERE tblInvoice.strInvoiceNumber = '{0}'", (sNumber ?? "").Replace("'", "''"));
 
-                oReader = DB.getDataReader(DB.dbCommand, sQuerry);
+                oReader = DB.getDataReader(DB.dbCommand, sQuery);
                 oReader.Read();
                 if (oReader.HasRows)
                 {
@@ -154,8 +154,8 @@ namespace QuickBooksDesktop
                 }
                 else
                 {
-                    sQuerry = String.Format("SELECT lngLineNumber, dblQS, strItemNumber, dblTax, strDescription, lngSEMID, iLineType, lLabourRateID, dblPrice, ysnSerialized, tblLaborRate.LaborCode FROM tblInvoiceLineItem LEFT OUTER JOIN tblLaborRate ON tblInvoiceLineItem.lLabourRateID = tblLaborRate.lngID WHERE ysnShowAmount <> 0 AND dblQS > 0 AND strInvoiceNumber ='{0}'", (oInvoice.sInvoiceNumber ?? "").Replace("'", "''"));
-                    oReader = DB.getDataReader(DB.dbCommand, sQuerry);
+                    sQuery = String.Format("SELECT lngLineNumber, dblQS, strItemNumber, dblTax, strDescription, lngSEMID, iLineType, lLabourRateID, dblPrice, ysnSerialized, tblLaborRate.LaborCode FROM tblInvoiceLineItem LEFT OUTER JOIN tblLaborRate ON tblInvoiceLineItem.lLabourRateID = tblLaborRate.lngID WHERE ysnShowAmount <> 0 AND dblQS > 0 AND strInvoiceNumber ='{0}'", (oInvoice.sInvoiceNumber ?? "").Replace("'", "''"));
+                    oReader = DB.getDataReader(DB.dbCommand, sQuery);
                     while (oReader.Read())
                     {
                         Double dLineTotal = Convert.ToDouble(DB.getDataField(DB.dbCommand2, String.Format("SELECT COALESCE(SUM(dblQuantity*dblPrice),0) AS QS FROM tblInvoiceLineItemDetail WHERE (lngLineNumber = {0})", Convert.ToInt32(oReader["lngLineNumber"]))));
@@ -224,7 +224,7 @@ namespace QuickBooksDesktop
                             {
                                 if ((iLicenseId == 3775) && oItem.bSerialized)
                                 {
-                                    string serialNumber = DB.getDataField2(String.Format("SELECT strSerialNumber FROM tblInvoiceLineItemDetail WHERE lngLineNumber={0}", oLine.iLineNumber));
+                                    string serialNumber = DB.getDataFieldOnNewCommand(String.Format("SELECT strSerialNumber FROM tblInvoiceLineItemDetail WHERE lngLineNumber={0}", oLine.iLineNumber));
                                     oLine.sDescription = String.Format("{0} {1}", serialNumber, oItem.sDescription);
                                 }
                                 else
@@ -396,14 +396,14 @@ namespace QuickBooksDesktop
                                 oReaderR = DB.getDataReader(DB.dbCommand2, String.Format("SELECT * FROM tblInvoiceLineItemDiscount WHERE lngLineNumber ={0}", oLine.iLineNumber));
                                 while (oReaderR.Read())
                                 {
-                                    double dBlDiscount = Math.Round(oLine.dLineTotal * Convert.ToDouble(oReaderR["dblRate"]), 2);
-                                    if (dBlDiscount > 0)
+                                    double dDiscount = Math.Round(oLine.dLineTotal * Convert.ToDouble(oReaderR["dblRate"]), 2);
+                                    if (dDiscount > 0)
                                     {
                                         MSInvoiceLineItem oRebate = new MSInvoiceLineItem();
                                         oRebate.sItem = DB.getQBItem(ITEM_DISC_INV);
                                         oRebate.sNewItemDescription = DB.getQBItemDesc(ITEM_DISC_INV);
                                         oRebate.sDescription = oReaderR["strDescription"].ToString();
-                                        oRebate.dLineTotal = -(dBlDiscount);
+                                        oRebate.dLineTotal = -(dDiscount);
                                         oRebate.sAccountExpense = DB.getAccount("N", "Expense", "");
                                         oRebate.bOverrideItemAccountRef = true;
                                         oRebate.sOverrideAccount = oRebate.sAccountExpense;
@@ -566,8 +566,8 @@ namespace QuickBooksDesktop
                 {
                     oInvoice.lineTaxes = DB.copyInvoiceLineTaxes(oInvoice);
                 }
-                sQuerry = "SELECT CompanyName, Address1, Address2, City, ZipCode, State, Country, strAttention, CompanyName, TypeofCustomer, EMail, tblTaxGroups.GroupCode, Active, tblCustomers.Comments, strDefaultPaymentTerm, Phone, Fax, OtherPhone, CreditLimit, strSalesperson FROM tblCustomers INNER JOIN tblTaxGroups ON tblCustomers.TaxGroupID = tblTaxGroups.GroupID ";
-                oReader = DB.getDataReader(DB.dbCommand, String.Format("{0} WHERE CustomerID = '{1}'", sQuerry, (oInvoice.sBillTo ?? "").Replace("'", "''")));
+                sQuery = "SELECT CompanyName, Address1, Address2, City, ZipCode, State, Country, strAttention, CompanyName, TypeofCustomer, EMail, tblTaxGroups.GroupCode, Active, tblCustomers.Comments, strDefaultPaymentTerm, Phone, Fax, OtherPhone, CreditLimit, strSalesperson FROM tblCustomers INNER JOIN tblTaxGroups ON tblCustomers.TaxGroupID = tblTaxGroups.GroupID ";
+                oReader = DB.getDataReader(DB.dbCommand, String.Format("{0} WHERE CustomerID = '{1}'", sQuery, (oInvoice.sBillTo ?? "").Replace("'", "''")));
                 oReader.Read();
 
                 if (oReader.HasRows)
@@ -601,7 +601,7 @@ namespace QuickBooksDesktop
 
                 oReader.Close();
 
-                oReader = DB.getDataReader(DB.dbCommand, String.Format("{0} WHERE CustomerID = '{1}'", sQuerry, (oInvoice.sShipTo ?? "").Replace("'", "''")));
+                oReader = DB.getDataReader(DB.dbCommand, String.Format("{0} WHERE CustomerID = '{1}'", sQuery, (oInvoice.sShipTo ?? "").Replace("'", "''")));
                 oReader.Read();
 
                 if (oReader.HasRows)

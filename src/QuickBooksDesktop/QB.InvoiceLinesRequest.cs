@@ -63,7 +63,7 @@ namespace QuickBooksDesktop
                         {
                             if (!QueryOtherCharge(msLine.sItem))
                             {
-                                if (!AddOtherChargeItemFor(msLine.sItem, msLine.sNewItemDescription, msLine.sAccountRevenue, msLine.SalesTaxCodeRef == "TAX"))
+                                if (!AddOtherChargeItem(msLine.sItem, msLine.sNewItemDescription, msLine.sAccountRevenue, msLine.SalesTaxCodeRef == "TAX"))
                                     return false;
                             }
                         }
@@ -71,7 +71,7 @@ namespace QuickBooksDesktop
                         {
                             if (!QueryOtherCharge(msLine.sItem))
                             {
-                                if (!AddOtherChargeItemFor(msLine.sItem, msLine.sNewItemDescription, msLine.sAccountRevenue, msLine.SalesTaxCodeRef == "TAX"))
+                                if (!AddOtherChargeItem(msLine.sItem, msLine.sNewItemDescription, msLine.sAccountRevenue, msLine.SalesTaxCodeRef == "TAX"))
                                     return false;
                             }
                         }

@@ -583,7 +583,7 @@ namespace QuickBooksDesktop
                     if (!QuerySalesPersonWithName(customer.sSalesperson, sInitials))
                     {
                         //Add sales rep
-                        bSuccess = AddSalesperson2(customer.sSalesperson, sInitials);
+                        bSuccess = AddSalesperson(customer.sSalesperson, sInitials);
                     }
                     if (bSuccess)
                     {
@@ -789,7 +789,7 @@ namespace QuickBooksDesktop
                     if (!QuerySalesPersonWithName(customer.sSalesperson, sInitials))
                     {
                         //Add sales rep
-                        bSuccess = AddSalesperson2(customer.sSalesperson, sInitials);
+                        bSuccess = AddSalesperson(customer.sSalesperson, sInitials);
                     }
                     if (bSuccess)
                     {

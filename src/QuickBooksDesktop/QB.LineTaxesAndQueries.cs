@@ -7,18 +7,18 @@ namespace QuickBooksDesktop
 {
     partial class QB
     {
-        private static bool AddCreditMemoLinesToReqSet(MSCreditMemo msInvoice, ICreditMemoAdd invoiceAdd, int iLicenseId)
+        private static bool AddCreditMemoLinesToReqSet(MSCreditMemo msCreditMemo, ICreditMemoAdd creditMemoAdd, int iLicenseId)
         {
             try
             {
-                foreach (MSCreditLineItem lineItem in msInvoice.lineItems)
+                foreach (MSCreditLineItem lineItem in msCreditMemo.lineItems)
                 {
                     if (lineItem.iLineType == TransactionLineTypeEnum.OtherCharge)
                     {
                         if (!QueryOtherCharge(lineItem.sItem))
                         {
                             // try adding item if not exists
-                            if (!AddOtherChargeItemFor(lineItem.sItem, lineItem.sDescription, lineItem.sAccountRevenue, lineItem.SalesTaxCodeRef == "TAX"))
+                            if (!AddOtherChargeItem(lineItem.sItem, lineItem.sDescription, lineItem.sAccountRevenue, lineItem.SalesTaxCodeRef == "TAX"))
                             {
                                 return false;
                             }
@@ -26,31 +26,31 @@ namespace QuickBooksDesktop
                     }
                     else if (lineItem.iLineType == TransactionLineTypeEnum.TaxPlaceHolder)
                     {
-                        if (!AddCreditMemoLinesTaxesToReqSet(lineItem.lineTaxes, invoiceAdd, iLicenseId))
+                        if (!AddCreditMemoLinesTaxesToReqSet(lineItem.lineTaxes, creditMemoAdd, iLicenseId))
                             return false;
                         continue;
                     }
-                    IORCreditMemoLineAdd invoiceLineAdd = invoiceAdd.ORCreditMemoLineAddList.Append();
+                    IORCreditMemoLineAdd creditMemoLineAdd = creditMemoAdd.ORCreditMemoLineAddList.Append();
                     Program.WriteToFile(String.Format("Adding line item: {0}", lineItem.sItem));
-                    invoiceLineAdd.CreditMemoLineAdd.ItemRef.FullName.SetValue(lineItem.sItem);
+                    creditMemoLineAdd.CreditMemoLineAdd.ItemRef.FullName.SetValue(lineItem.sItem);
                     if (lineItem.iLineType != TransactionLineTypeEnum.Discount && lineItem.iLineType != TransactionLineTypeEnum.OtherCharge)
                     {
                         Program.WriteToFile(String.Format("Adding quantity: {0}", lineItem.dQS));
-                        invoiceLineAdd.CreditMemoLineAdd.Quantity.SetValue(lineItem.dQS);
+                        creditMemoLineAdd.CreditMemoLineAdd.Quantity.SetValue(lineItem.dQS);
                     }
-                    invoiceLineAdd.CreditMemoLineAdd.Desc.SetValue(lineItem.sDescription);
+                    creditMemoLineAdd.CreditMemoLineAdd.Desc.SetValue(lineItem.sDescription);
                     Program.WriteToFile(String.Format("Adding Price: {0}", Math.Round(lineItem.dPrice, 2)));
-                    invoiceLineAdd.CreditMemoLineAdd.ORRatePriceLevel.Rate.SetValue(Math.Round(lineItem.dPrice, 2));
+                    creditMemoLineAdd.CreditMemoLineAdd.ORRatePriceLevel.Rate.SetValue(Math.Round(lineItem.dPrice, 2));
                     Program.WriteToFile(String.Format("Adding Amount: {0}", Math.Round(lineItem.dLineTotal, 2)));
-                    invoiceLineAdd.CreditMemoLineAdd.Amount.SetValue(Math.Round(lineItem.dLineTotal, 2));
-                    Program.WriteToFile(String.Format("Adding Date: {0}", msInvoice.dtmDate.ToString()));
-                    invoiceLineAdd.CreditMemoLineAdd.ServiceDate.SetValue(msInvoice.dtmDate);
+                    creditMemoLineAdd.CreditMemoLineAdd.Amount.SetValue(Math.Round(lineItem.dLineTotal, 2));
+                    Program.WriteToFile(String.Format("Adding Date: {0}", msCreditMemo.dtmDate.ToString()));
+                    creditMemoLineAdd.CreditMemoLineAdd.ServiceDate.SetValue(msCreditMemo.dtmDate);
                     Program.WriteToFile(String.Format("Adding Tax Code: {0}", lineItem.SalesTaxCodeRef));
-                    invoiceLineAdd.CreditMemoLineAdd.SalesTaxCodeRef.FullName.SetValue(lineItem.SalesTaxCodeRef);
+                    creditMemoLineAdd.CreditMemoLineAdd.SalesTaxCodeRef.FullName.SetValue(lineItem.SalesTaxCodeRef);
                     if (lineItem.bOverrideItemAccountRef)
                     {
                         Program.WriteToFile(String.Format("Adding Account: {0}", lineItem.sOverrideAccount));
-                        invoiceLineAdd.CreditMemoLineAdd.OverrideItemAccountRef.FullName.SetValue(lineItem.sOverrideAccount);
+                        creditMemoLineAdd.CreditMemoLineAdd.OverrideItemAccountRef.FullName.SetValue(lineItem.sOverrideAccount);
                     }
 
                     if (DB.oAccountingPref.bItemWarehouse)
@@ -58,7 +58,7 @@ namespace QuickBooksDesktop
                         if (!String.IsNullOrEmpty(lineItem.sWarehouse))
                         {
                             Program.WriteToFile(String.Format("Adding Warehouse: {0}", lineItem.sWarehouse));
-                            invoiceLineAdd.CreditMemoLineAdd.InventorySiteRef.FullName.SetValue(lineItem.sWarehouse);
+                            creditMemoLineAdd.CreditMemoLineAdd.InventorySiteRef.FullName.SetValue(lineItem.sWarehouse);
                         }
                     }
 
@@ -151,7 +151,7 @@ namespace QuickBooksDesktop
                 return false;
             }
         }
-        private static bool AddCreditMemoLinesTaxesToReqSet(List<MSTaxLine> lineTaxes, ICreditMemoAdd invoiceAdd, int iLicenseId)
+        private static bool AddCreditMemoLinesTaxesToReqSet(List<MSTaxLine> lineTaxes, ICreditMemoAdd creditMemoAdd, int iLicenseId)
         {
             try
             {
@@ -165,9 +165,9 @@ namespace QuickBooksDesktop
                         if (DB.oAccountingPref.bRunVersion12 == false && !DB.oAccountingPref.sCountryEdition.Equals("UK"))
                         {
                             Program.WriteToFile(String.Format("Adding Subtotal line"));
-                            var invoiceLineAdd = invoiceAdd.ORCreditMemoLineAddList.Append();
-                            invoiceLineAdd.CreditMemoLineAdd.ItemRef.FullName.SetValue(subtotalItem);
-                            invoiceLineAdd.CreditMemoLineAdd.Desc.SetValue(subtotalDesc);
+                            var creditMemoLineAdd = creditMemoAdd.ORCreditMemoLineAddList.Append();
+                            creditMemoLineAdd.CreditMemoLineAdd.ItemRef.FullName.SetValue(subtotalItem);
+                            creditMemoLineAdd.CreditMemoLineAdd.Desc.SetValue(subtotalDesc);
                             numSubtotal = 1;
                         }
                     }
@@ -178,13 +178,13 @@ namespace QuickBooksDesktop
                         var taxName = taxline.Select(t => t.sTaxName).FirstOrDefault();
                         var taxValue = taxline.Sum(t => t.dTax);
                         var taxRate = taxline.Select(t => t.dTaxRate).FirstOrDefault();
-                        var invoiceLineAdd = invoiceAdd.ORCreditMemoLineAddList.Append();
+                        var creditMemoLineAdd = creditMemoAdd.ORCreditMemoLineAddList.Append();
                         Program.WriteToFile(String.Format("Adding the tax item name: {0}", taxName));
-                        invoiceLineAdd.CreditMemoLineAdd.ItemRef.FullName.SetValue(taxName);
+                        creditMemoLineAdd.CreditMemoLineAdd.ItemRef.FullName.SetValue(taxName);
                         Program.WriteToFile(String.Format("Adding the tax item amount: {0}", Math.Round(taxValue, 2)));
-                        invoiceLineAdd.CreditMemoLineAdd.Amount.SetValue(Math.Round(taxValue, 2));
+                        creditMemoLineAdd.CreditMemoLineAdd.Amount.SetValue(Math.Round(taxValue, 2));
                         Program.WriteToFile(String.Format("Adding the tax item description: {0}", taxName + " " + String.Format("{0:P2}", taxRate)));
-                        invoiceLineAdd.CreditMemoLineAdd.Desc.SetValue(taxName + " " + String.Format("{0:P2}", taxRate));
+                        creditMemoLineAdd.CreditMemoLineAdd.Desc.SetValue(taxName + " " + String.Format("{0:P2}", taxRate));
                     }
                 }
                 return true;

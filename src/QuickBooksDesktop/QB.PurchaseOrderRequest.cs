@@ -168,16 +168,16 @@ namespace QuickBooksDesktop
                                   group u by u.iTaxID into g
                                   select g);
 
-                    foreach (var grupoTax in result)
+                    foreach (var taxGroup in result)
                     {
-                        Int32 iTaxID = grupoTax.Key;
-                        double dC2 = grupoTax.Sum(t => t.dTax);
+                        Int32 iTaxID = taxGroup.Key;
+                        double dTaxTotal = taxGroup.Sum(t => t.dTax);
 
                         string sAccountItem = DB.getAccount("T", iTaxID.ToString(), "Tax Paid");
 
                         if (!QueryOtherCharge(sAccountItem))
                         {
-                            if (!AddOtherChargeItemFor(sAccountItem, sAccountItem, "Cost Of Goods Sold", true))
+                            if (!AddOtherChargeItem(sAccountItem, sAccountItem, "Cost Of Goods Sold", true))
                             {
                                 return false;
                             }
@@ -191,12 +191,12 @@ namespace QuickBooksDesktop
 
                         Program.WriteToFile(string.Format("Adding date: {0}", msPO.dtmDate));
                         purchaseOrderLineAdd.PurchaseOrderLineAdd.ServiceDate.SetValue(msPO.dtmDate);
-                        Program.WriteToFile(string.Format("Adding amount: {0}", Math.Round(dC2, 2)));
-                        purchaseOrderLineAdd.PurchaseOrderLineAdd.Amount.SetValue(Math.Round(dC2, 2));
+                        Program.WriteToFile(string.Format("Adding amount: {0}", Math.Round(dTaxTotal, 2)));
+                        purchaseOrderLineAdd.PurchaseOrderLineAdd.Amount.SetValue(Math.Round(dTaxTotal, 2));
                         Program.WriteToFile(string.Format("Adding quantity: {0}", (double)1));
                         purchaseOrderLineAdd.PurchaseOrderLineAdd.Quantity.SetValue((double)1);
-                        Program.WriteToFile(string.Format("Adding price: {0}", Math.Round(dC2, 2)));
-                        purchaseOrderLineAdd.PurchaseOrderLineAdd.Rate.SetValue(Math.Round(dC2, 2));
+                        Program.WriteToFile(string.Format("Adding price: {0}", Math.Round(dTaxTotal, 2)));
+                        purchaseOrderLineAdd.PurchaseOrderLineAdd.Rate.SetValue(Math.Round(dTaxTotal, 2));
                         Program.WriteToFile(string.Format("Adding account: {0}", "Cost of Goods Sold"));
 
                         purchaseOrderLineAdd.PurchaseOrderLineAdd.OverrideItemAccountRef.FullName.SetValue("Cost of Goods Sold");
@@ -226,7 +226,7 @@ namespace QuickBooksDesktop
                     {
                         if (!QueryOtherCharge(msLine.sItem))
                         {
-                            if (!AddOtherChargeItemFor(msLine.sItem, msLine.sNewItemDescription, msLine.sAccountRevenue, true))
+                            if (!AddOtherChargeItem(msLine.sItem, msLine.sNewItemDescription, msLine.sAccountRevenue, true))
                                 return false;
                         }
                     }
@@ -234,7 +234,7 @@ namespace QuickBooksDesktop
                     {
                         if (!QueryOtherCharge(msLine.sItem))
                         {
-                            if (!AddOtherChargeItemFor(msLine.sItem, msLine.sNewItemDescription, msLine.sAccountRevenue, msLine.SalesTaxCodeRef == "TAX"))
+                            if (!AddOtherChargeItem(msLine.sItem, msLine.sNewItemDescription, msLine.sAccountRevenue, msLine.SalesTaxCodeRef == "TAX"))
                                 return false;
                         }
                     }

@@ -497,7 +497,7 @@ namespace QuickBooksDesktop
                     Program.WriteToFile($"Sales person initial is: {sSalesPersonInitial}");
                     if (!QuerySalesPersonWithName(msInvoice.sSalesman, sSalesPersonInitial))
                     {
-                        bFlag = AddSalesperson2(msInvoice.sSalesman, sSalesPersonInitial);
+                        bFlag = AddSalesperson(msInvoice.sSalesman, sSalesPersonInitial);
                     }
                     if (bFlag)
                     {

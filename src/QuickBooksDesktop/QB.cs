@@ -43,7 +43,7 @@ namespace QuickBooksDesktop
             public List<string> TaxItems { get; set; }
         }
 
-        public static bool AddSalesperson2(string sValue, string sInitial)
+        public static bool AddSalesperson(string sValue, string sInitial)
         {
             IMsgSetRequest requestMsgSet;
             try
@@ -168,51 +168,46 @@ namespace QuickBooksDesktop
                             {
                                 try
                                 {
-                                    IORItemRet add = itemList.GetAt(i);
+                                    IORItemRet itemRet = itemList.GetAt(i);
 
-                                    if (add.ItemSalesTaxGroupRet != null)
+                                    if (itemRet.ItemSalesTaxGroupRet != null)
                                     {
-                                        sName = string.Format("{0} (Tax Group)", add.ItemSalesTaxGroupRet.Name.GetValue());
+                                        sName = string.Format("{0} (Tax Group)", itemRet.ItemSalesTaxGroupRet.Name.GetValue());
 
                                         TaxGroup t = new TaxGroup();
-                                        t.Code = add.ItemSalesTaxGroupRet.Name.GetValue();
+                                        t.Code = itemRet.ItemSalesTaxGroupRet.Name.GetValue();
                                         
-                                        if (add.ItemSalesTaxGroupRet.ItemDesc != null)
-                                            t.Description = add.ItemSalesTaxGroupRet.ItemDesc.GetValue();
+                                        if (itemRet.ItemSalesTaxGroupRet.ItemDesc != null)
+                                            t.Description = itemRet.ItemSalesTaxGroupRet.ItemDesc.GetValue();
                                         else
-                                            t.Description = add.ItemSalesTaxGroupRet.Name.GetValue();
+                                            t.Description = itemRet.ItemSalesTaxGroupRet.Name.GetValue();
 
                                         List<string> sTaxItems = new List<string>();
-                                        for (int h = 0; h < add.ItemSalesTaxGroupRet.ItemSalesTaxRefList.Count; h++)
+                                        for (int h = 0; h < itemRet.ItemSalesTaxGroupRet.ItemSalesTaxRefList.Count; h++)
                                         {
-                                            var ssRef = add.ItemSalesTaxGroupRet.ItemSalesTaxRefList.GetAt(h);
+                                            var taxItemRef = itemRet.ItemSalesTaxGroupRet.ItemSalesTaxRefList.GetAt(h);
 
-                                            if (ssRef.ListID != null)
+                                            if (taxItemRef.FullName != null)
                                             {
-                                                string x = ssRef.ListID.GetValue();
-                                            }
-
-                                            if (ssRef.FullName != null)
-                                            {
-                                                sTaxItems.Add(ssRef.FullName.GetValue());
+                                                sTaxItems.Add(taxItemRef.FullName.GetValue());
                                             }
                                         }
                                         t.TaxItems = sTaxItems;
                                         taxgroup.Add(t);
                                     }
-                                    else if (add.ItemSalesTaxRet != null)
+                                    else if (itemRet.ItemSalesTaxRet != null)
                                     {
-                                        sName = string.Format("{0} (Tax Item)", add.ItemSalesTaxRet.Name.GetValue());
+                                        sName = string.Format("{0} (Tax Item)", itemRet.ItemSalesTaxRet.Name.GetValue());
 
                                         TaxList t = new TaxList();
-                                        t.Code = add.ItemSalesTaxRet.Name.GetValue();
-                                        if (add.ItemSalesTaxRet.ItemDesc != null)
-                                            t.Description = add.ItemSalesTaxRet.ItemDesc.GetValue();
+                                        t.Code = itemRet.ItemSalesTaxRet.Name.GetValue();
+                                        if (itemRet.ItemSalesTaxRet.ItemDesc != null)
+                                            t.Description = itemRet.ItemSalesTaxRet.ItemDesc.GetValue();
                                         else
-                                            t.Description = add.ItemSalesTaxRet.Name.GetValue();
-                                        t.Rate = add.ItemSalesTaxRet.TaxRate.GetValue();
-                                        if (add.ItemSalesTaxRet.TaxVendorRef != null)
-                                            t.PayableTo = add.ItemSalesTaxRet.TaxVendorRef.FullName.GetValue();
+                                            t.Description = itemRet.ItemSalesTaxRet.Name.GetValue();
+                                        t.Rate = itemRet.ItemSalesTaxRet.TaxRate.GetValue();
+                                        if (itemRet.ItemSalesTaxRet.TaxVendorRef != null)
+                                            t.PayableTo = itemRet.ItemSalesTaxRet.TaxVendorRef.FullName.GetValue();
                                         taxlist.Add(t);
                                     }
                                 }

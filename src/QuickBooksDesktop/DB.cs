@@ -77,7 +77,7 @@ namespace QuickBooksDesktop
                 dr.Read();
                 if (dr.HasRows)
                 {
-                    sValue = Convert.ToString(dr.GetValue(0).ToString());
+                    sValue = dr.GetValue(0).ToString();
                 }
 
                 // Close and Dispose data reader
@@ -110,7 +110,7 @@ namespace QuickBooksDesktop
                 dr.Read();
                 if (dr.HasRows)
                 {
-                    sValue = Convert.ToString(dr.GetValue(0).ToString());
+                    sValue = dr.GetValue(0).ToString();
                 }
 
                 // Close and Dispose data reader
@@ -189,7 +189,7 @@ namespace QuickBooksDesktop
                     oAccountingPref.bMultiSubtotalSales = Convert.ToBoolean(dr["ysnMultiSubtotalSales"]);
                     oAccountingPref.bMultiSubTotalPB = Convert.ToBoolean(dr["ysnMultiSubTotal"]);
                     oAccountingPref.iAccountExportType = (dr["iAccountExportType"] == null || dr["iAccountExportType"] == DBNull.Value) ? 0 : int.Parse(dr["iAccountExportType"].ToString());
-                    oAccountingPref.bByCompanyName = dr["strPackage"].ToString().Contains("by Company Name") ? true : false;
+                    oAccountingPref.bByCompanyName = dr["strPackage"].ToString().Contains("by Company Name");
                     oAccountingPref.bRunVersion12 = oAccountingPref.sCountryEdition.Equals("CAN");
                     oAccountingPref.bUpdateInventoryCost = Convert.ToBoolean(dr["ysnUpdateInventoryCost"]);
                     oAccountingPref.bUpdateExpenseJE = Convert.ToBoolean(dr["ysnUpdateExpenseJE"]);
@@ -745,10 +745,10 @@ namespace QuickBooksDesktop
                             lTaxID = y.Key.lTaxID,
                             sTaxCode = y.Key.sTaxCode,
                             dTaxRate = y.Key.dTaxRate,
-                            dTax = y.Sum(t => Convert.ToDouble(t.dTax)),
-                            dPeriodCharge = y.Sum(t => Convert.ToDouble(t.dPeriodCharge)),
-                            dMeterCharge = y.Sum(t => Convert.ToDouble(t.dMeterCharge)),
-                            dPrice = y.Sum(t => Convert.ToDouble(t.dPeriodCharge) + Convert.ToDouble(t.dMeterCharge)),
+                            dTax = y.Sum(t => t.dTax),
+                            dPeriodCharge = y.Sum(t => t.dPeriodCharge),
+                            dMeterCharge = y.Sum(t => t.dMeterCharge),
+                            dPrice = y.Sum(t => t.dPeriodCharge + t.dMeterCharge),
                             lCategoryID = y.Key.lCategoryID
                         }).ToList();
 
@@ -971,8 +971,7 @@ namespace QuickBooksDesktop
                             {
                                 if (oAccountingPref.bRunVersion12)
                                 {
-                                    string sTax = getAccount("ZT", "", "");
-                                    invDisc.SalesTaxCodeRef = sTax;
+                                    invDisc.SalesTaxCodeRef = getAccount("ZT", "", "");
                                 }
                                 else
                                 {

@@ -25,9 +25,9 @@ namespace QuickBooksDesktop
                 string[] delimiters = new string[] { "|||" };
                 string[] newargs = args[0].Split(delimiters, StringSplitOptions.None);
 
-                string sConn = newargs[0].ToString();
-                sLogPath = newargs[1].ToString() + "\\";
-                bExportCustomerMsg = newargs[2].ToString() == "0" ? false : true;
+                string sConn = newargs[0];
+                sLogPath = newargs[1] + "\\";
+                bExportCustomerMsg = newargs[2] != "0";
                 WriteToFile(Console.Title);
          
                 DataSetFilter dsFilter = new DataSetFilter();

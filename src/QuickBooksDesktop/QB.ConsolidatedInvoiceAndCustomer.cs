@@ -25,7 +25,6 @@ namespace QuickBooksDesktop
 
                 string sInvNumber = "";
                 bool taxFound = false;
-                bool taxCollected = false;
                 bool firstTimeThru = false;
                 string sServiceTaskNumber = "";
                 string sLabourRateID = "";
@@ -156,7 +155,7 @@ namespace QuickBooksDesktop
                     invoice.sAccntExpenseExp = "EEXP";
                     switch (DB.oAccountingPref.iAccountExportType)
                     {
-                        case 1: //Contract type 
+                        case (int)AccountMethodEnum.SECTemplate: //Contract type 
                             if (invoice.iSECID != 0)
                             {
                                 invoice.sIdentifier = DB.getDataFieldOnNewCommand(string.Format("SELECT strContractID FROM tblServiceEquipmentContract WHERE lngSECID={0}", invoice.iSECID));
@@ -164,7 +163,7 @@ namespace QuickBooksDesktop
                                 invoice.sAccntExpRev = "CER";
                             }
                             break;
-                        case 2: //Location type
+                        case (int)AccountMethodEnum.MCMN: //Location type
                             if (invoice.iSEID != 0)
                             {
                                 invoice.sIdentifier = DB.getDataFieldOnNewCommand(string.Format(@"SELECT tblMCMN.strModelClass + ' ' +  tblMCMN.strModelNumber as MCMN FROM tblMCMN INNER JOIN tblServiceEquipment ON tblMCMN.lngMCMNID = tblServiceEquipment.lngMCMNID WHERE (tblServiceEquipment.lngSEID = {0})", invoice.iSEID));
@@ -187,17 +186,16 @@ namespace QuickBooksDesktop
                     {
                         double dLineTotal = Convert.ToDouble(DB.getDataFieldOnNewCommand(string.Format("SELECT COALESCE(SUM(dblQuantity*dblPrice),0) AS QS FROM tblInvoiceLineItemDetail WHERE (lngLineNumber = {0})", Convert.ToInt32(SQLreader2["lngLineNumber"]))));
                        
-                        if (DB.oAccountingPref.iAccountExportType == 2 &&  //if location export and PB and Per Meter Charge
+                        if (DB.oAccountingPref.iAccountExportType == (int)AccountMethodEnum.MCMN &&  //if location export and PB and Per Meter Charge
                             invoice.sType.Equals("PB") && SQLreader2["strDescription"].ToString().Contains("Period Charge"))
                         {
                             lineItems.AddRange(DB.addMCMNAccount_Period(Convert.ToInt32(SQLreader2["lngLineNumber"]), invoice,dLineTotal, (Convert.ToDouble(SQLreader2["dblTax"]) > 0)));
                         }
                         else
-                        if (DB.oAccountingPref.iAccountExportType == 0 &&  //No export 
+                        if (DB.oAccountingPref.iAccountExportType == (int)AccountMethodEnum.None &&  //No export 
                             invoice.sType.Equals("PB") && DB.oPref.bAllShipToTaxes && (TransactionLineTypeEnum)SQLreader2["iLineType"] == TransactionLineTypeEnum.PeriodCharge)
                         {
                             lineItems.AddRange(DB.addPeriodInvoicebyLocation(Convert.ToInt32(SQLreader2["lngLineNumber"]), sInvNumber, lSECID ?? 0, dLineTotal, (Convert.ToDouble(SQLreader2["dblTax"]) > 0), iLicenseId));
-                            taxCollected = true;
                         } else
                         {
                             MSInvoiceLineItem oLineItem = new MSInvoiceLineItem();
@@ -210,7 +208,7 @@ namespace QuickBooksDesktop
                             oLineItem.lSEMID = (!String.IsNullOrEmpty(SQLreader2["lngSEMID"].ToString())) ? Convert.ToInt32(SQLreader2["lngSEMID"]) : 0;
                             oLineItem.lLabourRateID = (!String.IsNullOrEmpty(SQLreader2["lLabourRateID"].ToString())) ? Convert.ToInt32(SQLreader2["lLabourRateID"]) : 0;
                             oLineItem.sRateID = SQLreader2["LaborCode"].ToString();
-                            oLineItem.iLineType = (TransactionLineTypeEnum)((!String.IsNullOrEmpty(SQLreader2["iLineType"].ToString()))? Enum.Parse(typeof(TransactionLineTypeEnum), SQLreader2["iLineType"].ToString()): 0);
+                            oLineItem.iLineType = (TransactionLineTypeEnum)((!String.IsNullOrEmpty(SQLreader2["iLineType"].ToString()))? Enum.Parse(typeof(TransactionLineTypeEnum), SQLreader2["iLineType"].ToString()): TransactionLineTypeEnum.Unknown);
                             oLineItem.dLineTotal = dLineTotal;
 
                             if (DB.oAccountingPref.bItemWarehouse)
@@ -261,7 +259,7 @@ namespace QuickBooksDesktop
                                     //if we are in MCMN mode, we need to map the Per meter Item and the current description override
                                     oLineItem.sNewItemDescription = DB.getQBItemDesc(ITEM_PB);
 
-                                    if (DB.oAccountingPref.iAccountExportType == 2 && oLineItem.sDescription.Contains("Total Meter Charge"))
+                                    if (DB.oAccountingPref.iAccountExportType == (int)AccountMethodEnum.MCMN && oLineItem.sDescription.Contains("Total Meter Charge"))
                                     {
                                         if (oLineItem.lSEMID == 0)
                                         {
@@ -280,7 +278,7 @@ namespace QuickBooksDesktop
                                     else //All other items
                                     {
                                         //if we are in Contracts Mode
-                                        if (DB.oAccountingPref.iAccountExportType == 1)
+                                        if (DB.oAccountingPref.iAccountExportType == (int)AccountMethodEnum.SECTemplate)
                                         {
                                             oLineItem.sAccountRevenue = DB.getAccount(invoice.sAccntRev, "", invoice.sIdentifier);
                                             oLineItem.sItem = DB.getQBItem(string.Format("{0} ({1})", ITEM_PB, invoice.sIdentifier));
@@ -343,8 +341,7 @@ namespace QuickBooksDesktop
                             if (DB.oAccountingPref.sCountryEdition.Equals("UK"))
                             {
                                 int lngLineTaxID = Convert.ToInt32(DB.getDataField(DB.dbCommand2, String.Format("SELECT lngTaxID FROM tblInvoiceLineItemDetail WHERE (lngLineNumber = {0})", oLineItem.iLineNumber)));
-                                string sSalesTaxCodeRef = DB.getAccount("T", lngLineTaxID.ToString(), "Tax Collected");
-                                oLineItem.SalesTaxCodeRef = sSalesTaxCodeRef;
+                                oLineItem.SalesTaxCodeRef = DB.getAccount("T", lngLineTaxID.ToString(), "Tax Collected");
                             }
                             else
                             {
@@ -352,8 +349,7 @@ namespace QuickBooksDesktop
                                 {
                                     if (DB.oAccountingPref.bRunVersion12)
                                     {
-                                        string sSalesTaxCodeRef = DB.getAccount("ZT", "", "");
-                                        oLineItem.SalesTaxCodeRef = sSalesTaxCodeRef;
+                                        oLineItem.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                                     }
                                     else
                                     {
@@ -402,8 +398,7 @@ namespace QuickBooksDesktop
                                     {
                                         if (DB.oAccountingPref.bRunVersion12)
                                         {
-                                            string sSalesTaxCodeRef = DB.getAccount("ZT", "", "");
-                                            oLineDiscount.SalesTaxCodeRef = sSalesTaxCodeRef;
+                                            oLineDiscount.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                                         }
                                         else
                                         {
@@ -456,8 +451,7 @@ namespace QuickBooksDesktop
                             {
                                 if (DB.oAccountingPref.bRunVersion12)
                                 {
-                                    string sSalesTaxCodeRef = DB.getAccount("ZT", "", "");
-                                    oLineItem.SalesTaxCodeRef = sSalesTaxCodeRef;
+                                    oLineItem.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                                 }
                                 else
                                 {
@@ -511,8 +505,7 @@ namespace QuickBooksDesktop
                             {
                                 if (DB.oAccountingPref.bRunVersion12)
                                 {
-                                    string sSalesTaxCodeRef = DB.getAccount("ZT", "", "");
-                                    oLineItem.SalesTaxCodeRef = sSalesTaxCodeRef;
+                                    oLineItem.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                                 }
                                 else
                                 {

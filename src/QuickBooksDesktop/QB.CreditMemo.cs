@@ -115,8 +115,7 @@ namespace QuickBooksDesktop
                         { 
                             if (DB.oAccountingPref.bRunVersion12)
                             {
-                                string sTaxAgencyId = DB.getAccount("ZT", "", "");
-                                lineItem.SalesTaxCodeRef = sTaxAgencyId;
+                                lineItem.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                             }
                             else
                             {
@@ -167,8 +166,7 @@ namespace QuickBooksDesktop
                         {
                             if (DB.oAccountingPref.bRunVersion12)
                             {
-                                string sTaxAgencyId = DB.getAccount("ZT", "", "");
-                                lineItem.SalesTaxCodeRef = sTaxAgencyId;
+                                lineItem.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                             }
                             else
                             {

@@ -10,7 +10,6 @@ namespace QuickBooksDesktop
         {
             try
             {
-                string sQueryStatusMsg = "";
                 bool bExec = false;
 
                 Program.WriteToFile("Creating credit memo");

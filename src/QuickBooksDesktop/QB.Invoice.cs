@@ -98,14 +98,14 @@ namespace QuickBooksDesktop
 
                 switch (DB.oAccountingPref.iAccountExportType)
                 {
-                    case 1: //By Contract
+                    case (int)AccountMethodEnum.SECTemplate: //By Contract
                         if (oInvoice.iSECID != 0)
                         {
                             oInvoice.sIdentifier = DB.getDataField(DB.dbCommand, String.Format("SELECT strContractID FROM tblServiceEquipmentContract WHERE lngSECID={0}", oInvoice.iSECID));
                             oInvoice.sAccntRev = "CR"; oInvoice.sAccntExpRev = "CER";
                         }
                         break;
-                    case 2:   //By Mode/Class /Model of Equipment
+                    case (int)AccountMethodEnum.MCMN:   //By Mode/Class /Model of Equipment
                         if (oInvoice.iSEID != 0)
                         {
                             oInvoice.sIdentifier = DB.getDataField(DB.dbCommand, String.Format("SELECT tblMCMN.strModelClass + ' ' +  tblMCMN.strModelNumber as MCMN FROM tblMCMN INNER JOIN tblServiceEquipment ON tblMCMN.lngMCMNID = tblServiceEquipment.lngMCMNID WHERE (tblServiceEquipment.lngSEID = {0})", oInvoice.iSEID));
@@ -123,14 +123,14 @@ namespace QuickBooksDesktop
                 switch (oInvoice.sType)
                 {
                     case "SB":
-                        if (!(DB.oAccountingPref.bMultiSubtotalSB == false)) { bCalculateTax = true; }
+                        if (DB.oAccountingPref.bMultiSubtotalSB) { bCalculateTax = true; }
                         break;
                     case "I":
                     case "SI":
-                        if (!(DB.oAccountingPref.bMultiSubtotalSales == false)) { bCalculateTax = true; }
+                        if (DB.oAccountingPref.bMultiSubtotalSales) { bCalculateTax = true; }
                         break;
                     case "PB":
-                        if (!(DB.oAccountingPref.bMultiSubTotalPB == false)) { bCalculateTax = true; }
+                        if (DB.oAccountingPref.bMultiSubTotalPB) { bCalculateTax = true; }
                         break;
                 }
                 if ((oInvoice.dTotalAmount == 0) && !(iLicenseId == 3775))
@@ -142,7 +142,7 @@ namespace QuickBooksDesktop
 
 
                 List<MSTaxLine> lineTaxes = new List<MSTaxLine>();
-                if (oInvoice.sType.Equals("PB") && (DB.oAccountingPref.iAccountExportType==3))
+                if (oInvoice.sType.Equals("PB") && (DB.oAccountingPref.iAccountExportType == (int)AccountMethodEnum.SECategory))
                 {
                     if (bCalculateTax && DB.oPref.bAllShipToTaxes)  
                     {
@@ -159,11 +159,11 @@ namespace QuickBooksDesktop
                     while (oReader.Read())
                     {
                         Double dLineTotal = Convert.ToDouble(DB.getDataField(DB.dbCommand2, String.Format("SELECT COALESCE(SUM(dblQuantity*dblPrice),0) AS QS FROM tblInvoiceLineItemDetail WHERE (lngLineNumber = {0})", Convert.ToInt32(oReader["lngLineNumber"]))));
-                        if (DB.oAccountingPref.iAccountExportType == 2 && oInvoice.sType.Equals("PB") && oReader["strDescription"].ToString().Contains("Period Charge"))
+                        if (DB.oAccountingPref.iAccountExportType == (int)AccountMethodEnum.MCMN && oInvoice.sType.Equals("PB") && oReader["strDescription"].ToString().Contains("Period Charge"))
                         {
                             oLines.AddRange(DB.addMCMNAccount_Period(Convert.ToInt32(oReader["lngLineNumber"]), oInvoice, dLineTotal, (Convert.ToDouble(oReader["dblTax"])>0)));
                         }
-                        else if (DB.oAccountingPref.iAccountExportType == 0 && oInvoice.sType.Equals("PB") && (!bLocationTaxExported) && (DB.oPref.bAllShipToTaxes) && ((int)(oReader["iLineType"])==4))
+                        else if (DB.oAccountingPref.iAccountExportType == (int)AccountMethodEnum.None && oInvoice.sType.Equals("PB") && (!bLocationTaxExported) && (DB.oPref.bAllShipToTaxes) && ((int)(oReader["iLineType"])==(int)TransactionLineTypeEnum.PeriodCharge))
                         {
                             oLines.AddRange(DB.addPeriodInvoicebyLocation(Convert.ToInt32(oReader["lngLineNumber"]), oInvoice.sInvoiceNumber, oInvoice.iSECID, dLineTotal, (Convert.ToDouble(oReader["dblTax"]) > 0), iLicenseId));
                             bLocationTaxExported = true;
@@ -195,7 +195,7 @@ namespace QuickBooksDesktop
                         oLine.lSEMID = !string.IsNullOrEmpty(oReader["lngSEMID"].ToString()) ? Convert.ToInt32(oReader["lngSEMID"]) : 0;
                         oLine.lLabourRateID = !string.IsNullOrEmpty(oReader["lLabourRateID"].ToString()) ? Convert.ToInt32(oReader["lLabourRateID"]) : 0;
                         oLine.sRateID = oReader["LaborCode"].ToString();
-                        oLine.iLineType = !string.IsNullOrEmpty(oReader["iLineType"].ToString()) ? (TransactionLineTypeEnum)Enum.Parse(typeof(TransactionLineTypeEnum), oReader["iLineType"].ToString()) : 0;
+                        oLine.iLineType = !string.IsNullOrEmpty(oReader["iLineType"].ToString()) ? (TransactionLineTypeEnum)Enum.Parse(typeof(TransactionLineTypeEnum), oReader["iLineType"].ToString()) : TransactionLineTypeEnum.Unknown;
                         oLine.dLineTotal = dLineTotal;
                         if (DB.oAccountingPref.bItemWarehouse)
                         {
@@ -247,7 +247,7 @@ namespace QuickBooksDesktop
                             {
                                 oLine.iAccountType = ACC_INCOME;
                                 oLine.sNewItemDescription = DB.getQBItemDesc(ITEM_PB);
-                                if ((DB.oAccountingPref.iAccountExportType == 2) && oLine.sDescription.Contains("Total Meter Charge"))  //By EquipmentMode
+                                if ((DB.oAccountingPref.iAccountExportType == (int)AccountMethodEnum.MCMN) && oLine.sDescription.Contains("Total Meter Charge"))  //By EquipmentMode
                                 {
                                     if (oLine.lSEMID == 0)
                                     {
@@ -266,7 +266,7 @@ namespace QuickBooksDesktop
                                 }
                                 else
                                 {
-                                    if (DB.oAccountingPref.iAccountExportType == 1)  //ByContract
+                                    if (DB.oAccountingPref.iAccountExportType == (int)AccountMethodEnum.SECTemplate)  //ByContract
                                     {
                                         oLine.sAccountRevenue = DB.getAccount(oInvoice.sAccntRev, "", oInvoice.sIdentifier);
                                         oLine.sItem = DB.getQBItem(String.Format("{0} ({1})", ITEM_PB, oInvoice.sIdentifier));
@@ -365,8 +365,7 @@ namespace QuickBooksDesktop
                             if (DB.oAccountingPref.sCountryEdition.Equals("UK"))
                             {
                                 int iTaxID = Convert.ToInt32(DB.getDataField(DB.dbCommand2, String.Format("SELECT lngTaxID FROM tblInvoiceLineItemDetail WHERE (lngLineNumber = {0})", oLine.iLineNumber)));
-                                string taxCode = DB.getAccount("T", iTaxID.ToString(), "Tax Collected");
-                                oLine.SalesTaxCodeRef = taxCode;
+                                oLine.SalesTaxCodeRef = DB.getAccount("T", iTaxID.ToString(), "Tax Collected");
                             }
                             else
                             {
@@ -374,8 +373,7 @@ namespace QuickBooksDesktop
                                 {
                                     if (DB.oAccountingPref.bRunVersion12)
                                     {
-                                        string taggedItem = DB.getAccount("ZT", "", "");
-                                        oLine.SalesTaxCodeRef = taggedItem;
+                                        oLine.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                                     }
                                     else
                                     {
@@ -419,8 +417,7 @@ namespace QuickBooksDesktop
                                             {
                                                 if (DB.oAccountingPref.bRunVersion12)
                                                 {
-                                                    string taggedItem = DB.getAccount("ZT", "", "");
-                                                    oRebate.SalesTaxCodeRef = taggedItem;
+                                                    oRebate.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                                                 }
                                                 else
                                                 {
@@ -479,8 +476,7 @@ namespace QuickBooksDesktop
                         {
                             if (DB.oAccountingPref.bRunVersion12)
                             {
-                                String taggedItem = DB.getAccount("ZT", "", "");
-                                oLine.SalesTaxCodeRef = taggedItem;
+                                oLine.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                             }
                             else
                             {
@@ -535,8 +531,7 @@ namespace QuickBooksDesktop
                         {
                             if (DB.oAccountingPref.bRunVersion12)
                             {
-                                String taggedItem = DB.getAccount("ZT", "", "");
-                                oLine.SalesTaxCodeRef = taggedItem;
+                                oLine.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                             }
                             else
                             {

@@ -98,7 +98,6 @@ namespace QuickBooksDesktop
                         var groupedTaxLines = lineTaxes.GroupBy(u => u.iTaxID);
                         foreach (var taxline in groupedTaxLines)
                         {
-                            var taxID = taxline.Key;
                             var taxName = taxline.Select(t => t.sTaxName).FirstOrDefault();
                             var taxValue = taxline.Sum(t => t.dTax);
                             var taxRate = taxline.Select(t => t.dTaxRate).FirstOrDefault();
@@ -123,7 +122,6 @@ namespace QuickBooksDesktop
                         var groupedTaxLines = lineTaxes.GroupBy(u => u.iTaxID);
                         foreach (var taxline in groupedTaxLines)
                         {
-                            var taxID = taxline.Key;
                             var taxName = taxline.Select(t => t.sTaxName).FirstOrDefault();
                             var taxValue = taxline.Sum(t => t.dTax);
                             var taxRate = taxline.Select(t => t.dTaxRate).FirstOrDefault();
@@ -174,7 +172,6 @@ namespace QuickBooksDesktop
                     var groupedTaxLines = lineTaxes.GroupBy(u => u.iTaxID);
                     foreach (var taxline in groupedTaxLines)
                     {
-                        var taxID = taxline.Key;
                         var taxName = taxline.Select(t => t.sTaxName).FirstOrDefault();
                         var taxValue = taxline.Sum(t => t.dTax);
                         var taxRate = taxline.Select(t => t.dTaxRate).FirstOrDefault();

@@ -193,8 +193,8 @@ namespace QuickBooksDesktop
                         purchaseOrderLineAdd.PurchaseOrderLineAdd.ServiceDate.SetValue(msPO.dtmDate);
                         Program.WriteToFile(string.Format("Adding amount: {0}", Math.Round(dTaxTotal, 2)));
                         purchaseOrderLineAdd.PurchaseOrderLineAdd.Amount.SetValue(Math.Round(dTaxTotal, 2));
-                        Program.WriteToFile(string.Format("Adding quantity: {0}", (double)1));
-                        purchaseOrderLineAdd.PurchaseOrderLineAdd.Quantity.SetValue((double)1);
+                        Program.WriteToFile(string.Format("Adding quantity: {0}", 1));
+                        purchaseOrderLineAdd.PurchaseOrderLineAdd.Quantity.SetValue(1);
                         Program.WriteToFile(string.Format("Adding price: {0}", Math.Round(dTaxTotal, 2)));
                         purchaseOrderLineAdd.PurchaseOrderLineAdd.Rate.SetValue(Math.Round(dTaxTotal, 2));
                         Program.WriteToFile(string.Format("Adding account: {0}", "Cost of Goods Sold"));

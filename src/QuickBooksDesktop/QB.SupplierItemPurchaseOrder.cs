@@ -154,8 +154,7 @@ namespace QuickBooksDesktop
                     lineItem.dTax = Convert.ToDouble(reader["dblTax"]);
                     lineItem.dCost = Convert.ToDouble(reader["dblCost"]);
 
-                    double dLineTotal = Math.Round((Convert.ToDouble(reader["dblQuantityOrdered"]) * Convert.ToDouble(reader["dblCost"])), 2);
-                    lineItem.dLineTotal = dLineTotal;
+                    lineItem.dLineTotal = Math.Round((Convert.ToDouble(reader["dblQuantityOrdered"]) * Convert.ToDouble(reader["dblCost"])), 2);
                     lineItem.iLineType = TransactionLineTypeEnum.Inventory;
                     lineItem.iSortOrder = j++;
 
@@ -169,8 +168,7 @@ namespace QuickBooksDesktop
                     {
                         if (DB.oAccountingPref.bRunVersion12)
                         {
-                            string taxCode = DB.getAccount("ZT", "", "");
-                            lineItem.SalesTaxCodeRef = taxCode;
+                            lineItem.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                         }
                         else
                         {
@@ -254,8 +252,7 @@ namespace QuickBooksDesktop
                         {
                             if (DB.oAccountingPref.bRunVersion12)
                             {
-                                string taxCode = DB.getAccount("ZT", "", "");
-                                lineOC.SalesTaxCodeRef = taxCode;
+                                lineOC.SalesTaxCodeRef = DB.getAccount("ZT", "", "");
                             }
                             else
                             {
@@ -454,11 +451,10 @@ namespace QuickBooksDesktop
 
                 if (!DB.oAccountingPref.bMultipleCurrencyMode)
                 {
-                    ENAccountType accountType = ENAccountType.atAccountsReceivable;
                     sAccount = DB.getAccount("N", "Accounts Receivable", "");
                     if (!QueryAccount(sAccount))
                     {
-                        if (!AddAccount(sAccount, accountType))
+                        if (!AddAccount(sAccount, ENAccountType.atAccountsReceivable))
                             return false;
                     }
                     Program.WriteToFile($"Adding AR account: {sAccount}");

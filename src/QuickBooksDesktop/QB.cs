@@ -22,11 +22,11 @@ namespace QuickBooksDesktop
         public static string ITEM_OC_PO = "Other Charge for PO";
         public static string ITEM_DISC_PO = "Discount for PO";
 
-        public static int ACC_COGS = 3;
-        public static int ACC_EXP = 6;
-        public static int ACC_INCOME = 8;
-        public static int ACC_OTHER_ASSET = 11;
-        public static int ACC_OTHER_INCOME = 15;
+        public static int ACC_COGS = (int)ENAccountType.atCostOfGoodsSold;
+        public static int ACC_EXP = (int)ENAccountType.atExpense;
+        public static int ACC_INCOME = (int)ENAccountType.atIncome;
+        public static int ACC_OTHER_ASSET = (int)ENAccountType.atOtherAsset;
+        public static int ACC_OTHER_INCOME = (int)ENAccountType.atOtherIncome;
 
         public class TaxList
         {

@@ -1,6 +1,5 @@
 using System;
 using Interop.QBFC13;
-using System.Drawing.Imaging;
 
 namespace QuickBooksDesktop
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Interop;
 using Interop.QBFC13;
 using System.Data.SqlClient;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Interop.QBFC13;
-using System.Drawing.Imaging;
 
 namespace QuickBooksDesktop
 {

@@ -14,7 +14,7 @@ namespace QuickBooksDesktop
             {
                 MSSupplier msSupplier = new MSSupplier();
 
-                String sSQL = String.Format("{0} {1} WHERE SupplierID = '{2}'", "SELECT ", "SupplierName, Address1, Address2, City, ZipCode, Country, strAttention, " + " TypeofSupplier, EMail, ysnActive, FedTaxID, " + " Comments, PaymentTerms, Phone, Fax, OtherPhone, CreditLimit, State " + " FROM tblSuppliers ", (sNumber ?? "").Replace("'", "''"));
+                String sSQL = String.Format("SELECT SupplierName, Address1, Address2, City, ZipCode, Country, strAttention, TypeofSupplier, EMail, ysnActive, FedTaxID, Comments, PaymentTerms, Phone, Fax, OtherPhone, CreditLimit, State FROM tblSuppliers WHERE SupplierID = '{0}'", (sNumber ?? "").Replace("'", "''"));
 
                 reader = DB.getDataReader(DB.dbCommand, sSQL);
                 reader.Read();
@@ -278,7 +278,7 @@ namespace QuickBooksDesktop
                 poTxn.lineTaxes = DB.copyPOLineTaxes(poTxn);
 
                 /* Supplier */
-                strSQL = $"{"SELECT * FROM tblSuppliers INNER JOIN tblTaxGroups ON tblSuppliers.lngTaxGroupID = tblTaxGroups.GroupID "} WHERE SupplierID = '{(poTxn.sSupplierID ?? "").Replace("'", "''")}'";
+                strSQL = $"SELECT * FROM tblSuppliers INNER JOIN tblTaxGroups ON tblSuppliers.lngTaxGroupID = tblTaxGroups.GroupID WHERE SupplierID = '{(poTxn.sSupplierID ?? "").Replace("'", "''")}'";
                 reader = DB.getDataReader(DB.dbCommand, strSQL);
                 reader.Read();
 

@@ -243,7 +243,7 @@ namespace QuickBooksDesktop
                                 }
                                 else
                                 {
-                                    oLineItem.sDescription = oLineItem.sDescription.Replace("\n", "").Replace("\r", ""); ;//We have to remove any line break characters from the description
+                                    oLineItem.sDescription = oLineItem.sDescription.Replace("\n", "").Replace("\r", "");//We have to remove any line break characters from the description
                                 }
                                 oLineItem.sAccountRevenue = DB.getAccount(invoice.sAccntRev, oLineItem.sItem, invoice.sIdentifier);
                                 oLineItem.iAccountType = ACC_INCOME;
